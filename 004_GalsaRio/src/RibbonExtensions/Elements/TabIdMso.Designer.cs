@@ -1,0 +1,19 @@
+namespace GalsaRio.RibbonExtensions.Elements
+{
+    public enum TabIdMso
+    {
+        TabTasks,
+
+        TabMail,
+
+        TabCalendar,
+
+        TabContacts,
+
+        TabNewMailMessage,
+
+        TabReadMessage,
+
+        TabAppointment
+    }
+}

@@ -1,0 +1,15 @@
+namespace GalsaRio.RibbonExtensions
+{
+    public enum LogoLocationEnum
+    {
+        MailComposingExplorer,
+
+        Explorers,
+
+        ReadEmailExplorer,
+
+        AppointmentExplorer,
+
+        TaskExplorer
+    }
+}

@@ -1,0 +1,9 @@
+namespace GalsaRio.RibbonExtensions
+{
+    public enum MeetingButtonEnum
+    {
+        ScheduleMeeting,
+        EditMeeting,
+        RemoveMeeting
+    }
+}

@@ -1,0 +1,55 @@
+using System;
+using Microsoft.Office.Interop.Outlook;
+
+using GalsaRio.OutlookLogics.Helpers;
+using GalsaRio.OutlookLogics.Models;
+
+namespace GalsaRio.OutlookLogics
+{
+    public class OutlookCalendarManager
+    {
+        private readonly Microsoft.Office.Interop.Outlook.Application _outlookApp;
+
+
+        public OutlookCalendarManager(Microsoft.Office.Interop.Outlook.Application outlookApp)
+        {
+            _outlookApp = outlookApp;
+        }
+
+        /// <summary>
+        /// Only a change to Location is acted on; other property names and a null appointment are
+        /// ignored.
+        /// </summary>
+        private void handle_meeting_property_changed(OutlookMeeting meeting, string propName, AppointmentItem appoinment)
+        {
+            if (appoinment == null)
+            {
+                return;
+            }
+
+            if ( propName == "Location")
+            {
+                handleLocationValueChanged(meeting, appoinment);
+            }
+        }
+
+        /// <summary>
+        /// Appends the meeting location after a semicolon unless the current location already
+        /// contains it, so repeated changes do not duplicate it. A null current location throws on
+        /// IndexOf.
+        /// </summary>
+        private void handleLocationValueChanged(OutlookMeeting meeting, AppointmentItem appoientment)
+        {
+            var location = appoientment.Location;
+            if (location == meeting.Location)
+            {
+                return;
+            }
+
+            if (location.IndexOf(meeting.Location) < 0)
+            {
+                appoientment.Location = location + ";" + meeting.Location;
+            }
+        }
+    }
+}

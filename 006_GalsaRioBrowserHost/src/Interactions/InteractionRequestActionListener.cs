@@ -1,0 +1,7 @@
+namespace GalsaRio.BrowserHost.Interactions
+{
+	/// <summary>
+	/// Receives the raw script arguments and the execution context.
+	/// </summary>
+	public delegate void InteractionRequestActionListener(string args, MethodExecutionContext ctx);
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace GalsaRio.Infrastructure.IPC
+{
+    public interface IMessagePublisher
+    {
+        Task PublishAsync(string message);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace GalsaRio.Infrastructure.IPC
+{
+    public interface IMessageSubscriber
+    {
+        void Subscribe(Action<string> callback);
+    }
+}

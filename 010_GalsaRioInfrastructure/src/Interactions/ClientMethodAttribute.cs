@@ -1,0 +1,8 @@
+using System;
+
+namespace GalsaRio.Infrastructure.Interactions
+{
+    public class ClientMethodAttribute : Attribute
+    {
+    }
+}

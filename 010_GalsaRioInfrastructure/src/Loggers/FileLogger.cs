@@ -1,0 +1,169 @@
+using System;
+using System.IO;
+using System.Threading;
+
+namespace GalsaRio.Infrastructure.Loggers
+{
+    public class FileLogger : BaseLogger
+    {
+        public const string DefaultFileExtension = ".log";
+
+        private readonly string _filePath;
+        private readonly Options _options;
+        private readonly Mutex _writeMutex;
+        private LogItem _prevLog;
+
+        public FileLogger(string filePath, FileLogger.Options options = null)
+        {
+            if (string.IsNullOrWhiteSpace(filePath))
+            {
+                throw new ArgumentNullException(nameof(filePath));
+            }
+
+            _filePath = filePath;
+            _options = options ?? new Options
+            {
+                FileName = DefaultFileExtension,
+                FileByDate = true,
+            };
+
+            if (_options.MutexLock == true)
+            {
+                var mutexId = LoggerHelper.FormalizeMutexId(_filePath);
+                _writeMutex = MutexExtensions.TryCreateGlobal(mutexId);
+            }
+        }
+
+        public override void WriteLog(LogItem log)
+        {
+            if (log == null)
+            {
+                return;
+            }
+
+            if (_writeMutex?.WaitOneEx(500) == true || _writeMutex == null)
+            {
+                try
+                {
+                    if (!LoggerHelper.IsLogDuplicated(log, _prevLog))
+                    {
+                        if (Tag != null)
+                        {
+                            log.Tag = Tag;
+                        }
+
+                        WriteFile(log);
+                        _prevLog = log;
+                    }
+                }
+                catch
+                {
+                    // Hide all exceptions
+                }
+                finally
+                {
+                    _writeMutex?.ReleaseMutex();
+                }
+            }
+        }
+
+        public override void Clear()
+        {
+            if (_options.KeepDays != null)
+            {
+                var today = DateTime.Today;
+                foreach (var fileName in Directory.GetFiles(_filePath, "*" + GetFileExtension(), SearchOption.TopDirectoryOnly))
+                {
+                    try
+                    {
+                        var fileDate = LoggerHelper.GetFileDate(fileName);
+                        if (fileDate == null)
+                        {
+                            var info = new FileInfo(Path.Combine(_filePath, fileName));
+                            fileDate = info.CreationTime.Date;
+                        }
+
+                        if (fileDate != null)
+                        {
+                            if ((today - fileDate.Value).TotalDays > _options.KeepDays)
+                            {
+                                File.Delete(Path.Combine(_filePath, fileName));
+                            }
+                        }
+                    }
+                    catch
+                    {
+                        // Do nothing
+                    }
+                }
+            }
+        }
+        
+        private void WriteFile(LogItem log)
+        {
+            var message = LoggerHelper.FormatMessage(log, true);
+            if (!message.EndsWith(Environment.NewLine))
+            {
+                message += Environment.NewLine;
+            }
+
+            DirectoryExtensions.EnsureDirectory(_filePath);
+            var fileName = GetFileName(log.Timestamp);
+            var fileExtension = GetFileExtension();
+
+            var fullFileName = Path.Combine(_filePath, fileName + fileExtension);
+            using (var stream = new FileStream(fullFileName, FileMode.Append))
+            using (var writer = new StreamWriter(stream))
+            {
+                writer.Write(message);
+            }
+        }
+
+        private string GetFileName(DateTime timestamp)
+        {
+            string result = string.Empty;
+            if (!string.IsNullOrWhiteSpace(_options.FileName))
+            {
+                result = Path.GetFileNameWithoutExtension(_options.FileName);
+            }
+
+            if (_options.FileByDate == true)
+            {
+                var datetime = LoggerHelper.GetDateName(timestamp);
+                result += !string.IsNullOrEmpty(result) ? "-" + datetime : datetime;
+            }
+
+            if (string.IsNullOrWhiteSpace(result))
+            {
+                throw new ArgumentNullException("Please setup FileName or enable FileByDate");
+            }
+
+            return result;
+        }
+
+        private string GetFileExtension()
+        {
+            if (string.IsNullOrWhiteSpace(_options.FileName))
+            {
+                return DefaultFileExtension;
+            }
+
+            return Path.GetExtension(_options.FileName);
+        }
+
+        #region Options
+
+        public class Options
+        {
+            public string FileName { get; set; }
+
+            public bool? FileByDate { get; set; }
+
+            public bool? MutexLock { get; set; }
+
+            public int? KeepDays { get; set; }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,8 @@
+namespace GalsaRio.Infrastructure.Processors
+{
+    public enum OnDownTrigger
+    {
+        Loop,
+        Mutex,
+    }
+}

@@ -1,0 +1,9 @@
+namespace GalsaRio.Infrastructure.Processors
+{
+    public enum StartStatus
+    {
+        DetectedRunning = 0,
+        NewProcessStarted,
+        Unknown
+    }
+}
