@@ -15,6 +15,18 @@ namespace GalsaRio.Notification.Models
         /// Getter only, yet Json.NET can still fill the existing dictionary when deserializing.
         /// </summary>
         public Dictionary<string, string> Additionals { get; } = new Dictionary<string, string>();
+
+        /// <summary>
+        /// The keys of Additionals, read by name.
+        /// </summary>
+        public enum NotificationEventArgsAdditional
+        {
+            Tag,
+            Arguments,
+            Group,
+            DismissalReason,
+            ErrorCode
+        }
     }
 
     public enum NotificationResponseType
