@@ -10,6 +10,7 @@ using Xunit;
 
 namespace GalsaRio.Tests.Notification
 {
+    [Collection("notification channel")]
     public class NotificationChannelTests
     {
         private class RecordingProvider : INotification

@@ -188,7 +188,7 @@ namespace GalsaRio.Notification.Host.Providers
             var args = new NotificationEventArgs
             {
                 Payload = payload,
-                ResponseType = NotificationResponseType.Fail
+                ResponseType = NotificationResponseType.Failed
             };
             // ErrorCode may be null, and the entry is still added with a null value.
             args.Additionals.Add("ErrorCode", e.ErrorCode?.Message);
@@ -200,7 +200,7 @@ namespace GalsaRio.Notification.Host.Providers
             var args = new NotificationEventArgs
             {
                 Payload = payload,
-                ResponseType = NotificationResponseType.Dismiss,
+                ResponseType = NotificationResponseType.Dismissed,
             };
             args.Additionals.Add("DismissalReason", e.Reason.ToString());
             NotificationEvents?.Invoke(args);
@@ -211,7 +211,7 @@ namespace GalsaRio.Notification.Host.Providers
             var args = new NotificationEventArgs
             {
                 Payload = payload,
-                ResponseType = NotificationResponseType.Activate
+                ResponseType = NotificationResponseType.Activated
             };
             args.Additionals.Add("Arguments", e.Arguments);
             args.Additionals.Add("Group", e.Group);
