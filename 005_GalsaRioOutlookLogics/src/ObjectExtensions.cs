@@ -11,6 +11,11 @@ namespace GalsaRio.OutlookLogics
             return obj == null ? null : obj.ToString();
         }
 
+        public static string ToJson(this object obj, Formatting formatting = Formatting.None)
+        {
+            return JsonConvert.SerializeObject(obj, formatting);
+        }
+
         public static Dictionary<string, string> ToStringDictionary(this object obj)
         {
             return obj.ToDictionary<string, string>();

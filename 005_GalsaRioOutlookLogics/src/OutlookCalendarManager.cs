@@ -17,6 +17,42 @@ namespace GalsaRio.OutlookLogics
         }
 
         /// <summary>
+        /// Opens a new appointment filled from the meeting, and keeps the meeting's location in it
+        /// when the user changes the location. Says whether the window opened.
+        /// </summary>
+        public bool OpenCreateMeeting(OutlookMeeting meeting)
+        {
+            try
+            {
+                AppointmentItem appointment = _outlookApp.CreateItem(OlItemType.olAppointmentItem);
+                appointment.Subject = meeting.Subject;
+                appointment.Location = meeting.Location;
+                appointment.Body = meeting.Body;
+                if (meeting.Start.HasValue)
+                {
+                    appointment.Start = meeting.Start.Value;
+                }
+                if (meeting.End.HasValue)
+                {
+                    appointment.End = meeting.End.Value;
+                }
+                if (meeting.Repeat)
+                {
+                    appointment.GetRecurrencePattern();
+                }
+
+                appointment.PropertyChange += name => handle_meeting_property_changed(meeting, name, appointment);
+                appointment.Display(meeting.ShowAsModal);
+                return true;
+            }
+            catch (System.Exception ex)
+            {
+                GalsaRio.Infrastructure.Logger.Instance.Error(nameof(OpenCreateMeeting), ex);
+                return false;
+            }
+        }
+
+        /// <summary>
         /// Only a change to Location is acted on; other property names and a null appointment are
         /// ignored.
         /// </summary>

@@ -1,0 +1,65 @@
+// Stand-in for Word's interop types (Microsoft.Office.Interop.Word) that an Outlook item's editor
+// is: only what OutlookDocument reads, held in memory.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Microsoft.Office.Interop.Word
+{
+    /// <summary>
+    /// Word's application object, under its interop interface name _Application so that it does
+    /// not clash with Outlook's Application where both namespaces are used.
+    /// </summary>
+    public interface _Application
+    {
+        Selection Selection { get; }
+    }
+
+    public interface Document
+    {
+        _Application Application { get; }
+    }
+
+    public interface Selection
+    {
+        string Text { get; }
+        bool StartIsActive { get; }
+        Hyperlinks Hyperlinks { get; }
+    }
+
+    public interface Hyperlinks : IEnumerable
+    {
+        int Count { get; }
+    }
+
+    public interface Hyperlink
+    {
+        string TextToDisplay { get; }
+    }
+
+    /// <summary>
+    /// A document with its selection; Word's application object is the document itself here.
+    /// </summary>
+    public class DocumentClass : Document, _Application, Selection
+    {
+        public _Application Application => this;
+
+        public Selection Selection => this;
+
+        public string Text { get; set; }
+
+        public bool StartIsActive { get; set; }
+
+        public HyperlinksClass HyperlinkList { get; } = new HyperlinksClass();
+
+        public Hyperlinks Hyperlinks => HyperlinkList;
+    }
+
+    public class HyperlinksClass : List<Hyperlink>, Hyperlinks
+    {
+    }
+
+    public class HyperlinkClass : Hyperlink
+    {
+        public string TextToDisplay { get; set; }
+    }
+}
