@@ -15,9 +15,7 @@ namespace GalsaRio
     using BrowserHost.ChromiumFx;
     using Infrastructure;
     using Infrastructure.Processors;
-    using Infrastructure.Processors.CancellableTask;
     using Interactions;
-    using Interactions.EventSync;
     using Microsoft.Office.Core;
     using Microsoft.Office.Interop.Outlook;
     using Microsoft.Office.Tools.Outlook;

@@ -168,6 +168,8 @@ namespace Microsoft.Office.Interop.Outlook
         string Body { get; set; }
         DateTime Start { get; set; }
         DateTime End { get; set; }
+        DateTime StartUTC { get; set; }
+        DateTime EndUTC { get; set; }
         bool IsRecurring { get; }
         Inspector GetInspector { get; }
         RecurrencePattern GetRecurrencePattern();
@@ -539,6 +541,8 @@ namespace Microsoft.Office.Interop.Outlook
         public string Body { get => Get<string>(nameof(Body)); set => Set(nameof(Body), value); }
         public DateTime Start { get => Get<DateTime>(nameof(Start)); set => Set(nameof(Start), value); }
         public DateTime End { get => Get<DateTime>(nameof(End)); set => Set(nameof(End), value); }
+        public DateTime StartUTC { get => Start.ToUniversalTime(); set => Start = value.ToLocalTime(); }
+        public DateTime EndUTC { get => End.ToUniversalTime(); set => End = value.ToLocalTime(); }
         public bool IsRecurring { get; private set; }
         public bool? DisplayedModal { get; private set; }
 
@@ -580,7 +584,7 @@ namespace Microsoft.Office.Interop.Outlook
         public void Activate() => Activations++;
     }
 
-    public class InspectorClass : Inspector
+    public class InspectorClass : Inspector, GalsaRio.Infrastructure.Win32.IOleWindow
     {
         private readonly ApplicationClass _application;
 
@@ -601,6 +605,12 @@ namespace Microsoft.Office.Interop.Outlook
         public int Activations { get; private set; }
 
         public void Activate() => Activations++;
+
+        public void GetWindow(out IntPtr phwnd) => phwnd = IntPtr.Zero;
+
+        public void ContextSensitiveHelp(bool fEnterMode)
+        {
+        }
 
         /// <summary>
         /// What the user's closing of the window does.

@@ -83,10 +83,9 @@ namespace GalsaRio.Interactions
                 //If custom client setting disabled, discard unnecessary conversation start options
                 if (msg != null)
                 {
-                    // The second call runs after the first, so whichever mode matches sets the
-                    // final flag.
-                    msg.SetRequireForwarding(msg.Mode == ConversationMode.Call && contactCardFeatures.ClickToDial != ContactCardFeatureStatus.Disabled)
-                    .SetRequireForwarding(msg.Mode == ConversationMode.SMS && contactCardFeatures.ClickToSMS != ContactCardFeatureStatus.Disabled);
+                    // Forwarding is required when the mode's own feature is not disabled.
+                    msg.SetRequireForwarding((msg.Mode == ConversationMode.Call && contactCardFeatures.ClickToDial != ContactCardFeatureStatus.Disabled)
+                    || (msg.Mode == ConversationMode.SMS && contactCardFeatures.ClickToSMS != ContactCardFeatureStatus.Disabled));
                     if (msg.RequireForwarding)
                     {
                         // Re-serialized only when the flag is set, otherwise the original request

@@ -33,6 +33,16 @@ namespace GalsaRio.Interactions
 
         public object OutlookMainWindow { get; set; }
 
+        public OutlookAppInfo OutlookInfo { get; set; }
+
+        public OutlookContactManager OutlookContactManager { get; set; }
+
+        public OutlookCalendarManager OutlookCalendarManager { get; set; }
+
+        public OutlookEmailManager OutlookEmailManager { get; set; }
+
+        public OutlookPresenceManager OutlookPresenceManager { get; set; }
+
         public IBrowserHost BrowserHost { get; set; }
 
         public MainPaneControl MainPaneControl { get; set; }

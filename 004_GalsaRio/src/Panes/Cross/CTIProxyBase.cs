@@ -4,7 +4,6 @@ namespace GalsaRio.Panes.Cross
     using Newtonsoft.Json;
     using GalsaRio.Infrastructure.Interactions;
     using GalsaRio.OutlookLogics;
-    using GalsaRio.OutlookLogics.Messaging.Logging;
 
     /// <summary>
     /// Sends requests to the panel by turning them into script and running that script through the

@@ -296,7 +296,7 @@ namespace GalsaRio.Panes.MainPane
                         _contextManager.ContactCardBinder
                             .SetRCIMAsDefaultIM()
                             .ToggleContactCardFeature(args.Feature,
-                                args.IsOn ? ContactCardFeatureStatus.Enable : ContactCardFeatureStatus.Disable,
+                                args.IsOn ? ContactCardFeatureStatus.On : ContactCardFeatureStatus.Off,
                                 branding.brandConfig.code);
                         _contextManager.OutlookApplication.Quit();
                         Process.Start(OUTLOOK_EXE);
@@ -305,7 +305,7 @@ namespace GalsaRio.Panes.MainPane
                 else
                 {
                     _contextManager.ContactCardBinder.ToggleContactCardFeature(args.Feature,
-                        args.IsOn ? ContactCardFeatureStatus.Enable : ContactCardFeatureStatus.Disable,
+                        args.IsOn ? ContactCardFeatureStatus.On : ContactCardFeatureStatus.Off,
                         branding.brandConfig.code);
                     await _contextManager.PluginCommunicationMessenger?.NotifyOtherBrandBackendSettingsChanged();
                 }

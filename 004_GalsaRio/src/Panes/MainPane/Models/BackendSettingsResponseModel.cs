@@ -1,7 +1,7 @@
 namespace GalsaRio.Panes.MainPane.Models
 {
     using GalsaRio.Infrastructure;
-    using GalsaRio.Settings.actions;
+    using actions;
 
     /// <summary>
     /// Settings the add-in reports to the panel, including the mail client's version, locale and

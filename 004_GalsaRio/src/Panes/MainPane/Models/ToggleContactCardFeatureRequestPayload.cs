@@ -1,7 +1,7 @@
 namespace GalsaRio.Panes.MainPane.Models
 {
     using GalsaRio.Infrastructure.Interactions;
-    using GalsaRio.Settings.actions;
+    using actions;
 
     public class ToggleContactCardFeatureRequestPayload : ClientMethodAsyncRequestPayloadBase
     {
