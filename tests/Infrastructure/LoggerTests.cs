@@ -18,7 +18,7 @@ namespace GalsaRio.Tests.Infrastructure
 
             var today = LoggerHelper.GetDateName(DateTime.Now);
             var file = Directory.GetFiles(Logger.DefaultLogsPath(), "*" + today + ".log").Single();
-            Assert.Contains($"[info] logger test {marker}", File.ReadAllText(file));
+            Assert.Contains($"[info] [tests] logger test {marker}", File.ReadAllText(file));
         }
 
         [Fact]
