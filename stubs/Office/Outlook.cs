@@ -214,7 +214,7 @@ namespace Microsoft.Office.Interop.Outlook
         /// <summary>
         /// Outlook's collections count from 1.
         /// </summary>
-        public object this[object Index] => base[Convert.ToInt32(Index) - 1];
+        object Selection.this[object Index] => this[Convert.ToInt32(Index) - 1];
 
         /// <summary>
         /// Sorts by a property named as "[Name]".

@@ -17,6 +17,11 @@ using Microsoft.Office.Interop.Outlook;
 
 namespace GalsaRio.Tests.AddIn
 {
+    [Xunit.CollectionDefinition("add-in")]
+    public class AddInCollection : Xunit.ICollectionFixture<AddInFixture>
+    {
+    }
+
     /// <summary>
     /// The add-in as the example host starts it: on a UI thread of its own with a message loop,
     /// with short start-up delays and a latest.json on this machine as the update server.
@@ -137,7 +142,7 @@ namespace GalsaRio.Tests.AddIn
         public string AnswerMessageBox(DialogResult answer)
         {
             var box = OpenForm<Form>(x => x.GetType().Name == "MessageBoxForm");
-            var text = box?.Controls.Cast<Control>().Select(x => x.Text).FirstOrDefault(x => !string.IsNullOrEmpty(x)) ?? box?.Text;
+            var text = box?.Text;
             box?.Invoke((Action)(() => box.DialogResult = answer));
             return text;
         }

@@ -9,7 +9,8 @@ using Xunit;
 
 namespace GalsaRio.Tests.AddIn
 {
-    public class AddInStartupTests : IClassFixture<AddInFixture>
+    [Collection("add-in")]
+    public class AddInStartupTests
     {
         private readonly AddInFixture _addIn;
 
