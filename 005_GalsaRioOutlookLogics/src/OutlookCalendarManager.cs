@@ -1,6 +1,8 @@
 using System;
 using Microsoft.Office.Interop.Outlook;
 
+using GalsaRio.Infrastructure;
+
 using GalsaRio.OutlookLogics.Helpers;
 using GalsaRio.OutlookLogics.Models;
 
@@ -47,7 +49,7 @@ namespace GalsaRio.OutlookLogics
             }
             catch (System.Exception ex)
             {
-                GalsaRio.Infrastructure.Logger.Instance.Error(nameof(OpenCreateMeeting), ex);
+                Logger.Instance.Error(nameof(OpenCreateMeeting), ex);
                 return false;
             }
         }

@@ -13,8 +13,6 @@ namespace Chromium
     {
         public static string LibCefDirPath { get; set; }
 
-        public static bool IsShutDown { get; private set; }
-
         /// <summary>
         /// A process started without a sub-process type has no sub-process work: -1, at once.
         /// </summary>
@@ -25,24 +23,17 @@ namespace Chromium
 
         public static void Shutdown()
         {
-            IsShutDown = true;
         }
     }
 
     public enum CfxLogSeverity
     {
-        Default = 0,
         Verbose = 1,
-        Info = 2,
-        Warning = 3,
-        Error = 4,
-        Disable = 99
+        Error = 4
     }
 
     public enum CfxErrorCode
     {
-        None = 0,
-        Failed = -2,
         FileNotFound = -6
     }
 
@@ -129,20 +120,17 @@ namespace Chromium
         }
     }
 
+    /// <summary>
+    /// The engine's side of a browser: with no renderer, focus and developer tools do nothing.
+    /// </summary>
     public class CfxBrowserHost
     {
-        public bool? LastFocusEvent { get; private set; }
-
-        public CfxWindowInfo DevToolsWindow { get; private set; }
-
         public void SendFocusEvent(bool setFocus)
         {
-            LastFocusEvent = setFocus;
         }
 
         public void ShowDevTools(CfxWindowInfo windowInfo, CfxClient client, CfxBrowserSettings settings, CfxPoint inspectElementAt)
         {
-            DevToolsWindow = windowInfo;
         }
     }
 
@@ -262,8 +250,6 @@ namespace Chromium.Event
 {
     public class CfxOnBeforeCommandLineProcessingEventArgs : EventArgs
     {
-        public string ProcessType { get; set; } = string.Empty;
-
         public CfxCommandLine CommandLine { get; set; }
     }
 

@@ -17,11 +17,13 @@ namespace Chromium.Remote
 
     public class CfxRemoteCallContext
     {
-        public int Depth { get; private set; }
+        public void Enter()
+        {
+        }
 
-        public void Enter() => Depth++;
-
-        public void Exit() => Depth--;
+        public void Exit()
+        {
+        }
     }
 
     public class CfrV8Interceptor
@@ -55,8 +57,6 @@ namespace Chromium.Remote
         public object Value { get; }
 
         public bool IsFunction => _function != null;
-
-        public bool IsNull => Value == null && _function == null;
 
         public string StringValue => Value as string ?? string.Empty;
 
@@ -138,19 +138,9 @@ namespace Chromium.Remote
 
         public CfrTaskRunner TaskRunner { get; } = new CfrTaskRunner();
 
-        public int Depth { get; private set; }
+        public bool Enter() => true;
 
-        public bool Enter()
-        {
-            Depth++;
-            return true;
-        }
-
-        public bool Exit()
-        {
-            Depth--;
-            return true;
-        }
+        public bool Exit() => true;
     }
 }
 

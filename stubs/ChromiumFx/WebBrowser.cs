@@ -15,9 +15,7 @@ namespace Chromium.WebBrowser
 {
     public enum JSInvokeMode
     {
-        Inherit = 0,
-        Invoke = 1,
-        DontInvoke = 2
+        Inherit = 0
     }
 
     public class ChromiumWebBrowser : Control

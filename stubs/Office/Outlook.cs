@@ -15,7 +15,7 @@ namespace Microsoft.Office.Interop.Outlook
 
     public enum OlDefaultFolders { olFolderInbox = 6, olFolderCalendar = 9, olFolderContacts = 10 }
 
-    public enum OlAddressEntryUserType { olExchangeUserAddressEntry = 0, olOutlookContactAddressEntry = 10, olSmtpAddressEntry = 30 }
+    public enum OlAddressEntryUserType { olExchangeUserAddressEntry = 0, olOutlookContactAddressEntry = 10 }
 
     public enum OlWindowState { olMaximizedWindow = 0, olMinimizedWindow = 1, olNormalWindow = 2 }
 
@@ -276,8 +276,6 @@ namespace Microsoft.Office.Interop.Outlook
         /// </summary>
         public List<InspectorClass> Inspectors { get; } = new List<InspectorClass>();
 
-        public bool HasQuit { get; private set; }
-
         public NameSpace GetNamespace(string Type) => Namespace;
 
         public dynamic CreateItem(OlItemType ItemType)
@@ -299,7 +297,9 @@ namespace Microsoft.Office.Interop.Outlook
 
         public dynamic ActiveWindow() => (object)ActiveInspector() ?? Explorer;
 
-        public void Quit() => HasQuit = true;
+        public void Quit()
+        {
+        }
 
         /// <summary>
         /// Opens an item in its own inspector window, which becomes the active one.
@@ -579,9 +579,9 @@ namespace Microsoft.Office.Interop.Outlook
 
         public Selection Selection => SelectedItems;
 
-        public int Activations { get; private set; }
-
-        public void Activate() => Activations++;
+        public void Activate()
+        {
+        }
     }
 
     public class InspectorClass : Inspector, GalsaRio.Infrastructure.Win32.IOleWindow
@@ -602,9 +602,9 @@ namespace Microsoft.Office.Interop.Outlook
 
         public OlWindowState WindowState { get; set; } = OlWindowState.olNormalWindow;
 
-        public int Activations { get; private set; }
-
-        public void Activate() => Activations++;
+        public void Activate()
+        {
+        }
 
         public void GetWindow(out IntPtr phwnd) => phwnd = IntPtr.Zero;
 

@@ -17,12 +17,7 @@ namespace ToastNotifications.Win7
 
         public ToastNotificationRepresenter(string appName)
         {
-            AppName = appName;
         }
-
-        public string AppName { get; }
-
-        public IReadOnlyList<ToastWindow> Windows => _windows.ToList();
 
         public void ShowTwoLines(TwoLinesToastNotificationInfo info)
         {

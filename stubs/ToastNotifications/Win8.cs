@@ -11,14 +11,7 @@ namespace ToastNotifications.Win8
     {
         public ToastNotificationRepresenter(string appId, string appName, string defaultIconFilePath)
         {
-            AppId = appId;
-            AppName = appName;
-            DefaultIconFilePath = defaultIconFilePath;
         }
-
-        public string AppId { get; }
-        public string AppName { get; }
-        public string DefaultIconFilePath { get; }
 
         public List<TwoLinesToastNotificationInfo> Shown { get; } = new List<TwoLinesToastNotificationInfo>();
 
