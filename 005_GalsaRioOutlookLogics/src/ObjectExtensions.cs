@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 
 using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using Newtonsoft.Json.Serialization;
 
 namespace GalsaRio.OutlookLogics
 {
@@ -13,7 +15,11 @@ namespace GalsaRio.OutlookLogics
 
         public static string ToJson(this object obj, Formatting formatting = Formatting.None)
         {
-            return JsonConvert.SerializeObject(obj, formatting);
+            return JsonConvert.SerializeObject(obj, formatting, new JsonSerializerSettings
+            {
+                Converters = new JsonConverter[] { new StringEnumConverter() },
+                ContractResolver = new CamelCasePropertyNamesContractResolver()
+            });
         }
 
         public static Dictionary<string, string> ToStringDictionary(this object obj)

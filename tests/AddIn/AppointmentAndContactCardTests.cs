@@ -95,8 +95,8 @@ namespace GalsaRio.Tests.AddIn
 
                 new BrandIMMessagePublisher().PublishToBrand("rc", Request("ClickToDial", "Call")).Wait();
                 var command = JObject.Parse(_addIn.Received("imCommand", scripts));
-                Assert.True((bool)command["Message"]["RequireForwarding"]);
-                Assert.Equal("tel:+15550100", (string)command["Message"]["Contacts"][0]);
+                Assert.True((bool)command["message"]["requireForwarding"]);
+                Assert.Equal("tel:+15550100", (string)command["message"]["contacts"][0]);
 
                 new BrandIMMessagePublisher().PublishToBrand("rc", Request("ClickToSMS", "SMS")).Wait();
                 Assert.True(forwarded.TryTake(out var message, 10000));
