@@ -26,7 +26,7 @@ namespace GalsaRio.OutlookLogics
             var session = _outlookApp.Application.Session;
             var presences = new List<ContactPresenceModel>();
 
-            var contacts = (emails ?? new string[0]).Select(email => new Contact { id = email, email = email }).ToList();
+            var contacts = emails.Select(email => new Contact { id = email, email = email }).ToList();
 
             // Any failure for one contact is swallowed, so the remaining contacts are still
             // processed.

@@ -35,9 +35,8 @@ namespace GalsaRio.IM.Host
             // disposes a mutex it does not own.
             AppDomain.CurrentDomain.ProcessExit += (s, e) => TryDispose();
             var cmdArgs = args.ParseArguments();
-            // Any value other than "1", or a missing flag, selects the monitored mode; "--manual 1",
-            // as the comment above the class gives it, counts as "--manual=1".
-            var manual = cmdArgs["--manual"] == "1" || string.Join(" ", args).Contains("--manual 1");
+            // Any value other than "1", or a missing flag, selects the monitored mode.
+            var manual = cmdArgs["--manual"] == "1";
             var parentProcessId = cmdArgs["--parentProcessId"].ToInteger();
 
             if (manual)

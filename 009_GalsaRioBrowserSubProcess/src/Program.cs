@@ -33,7 +33,7 @@ namespace GalsaRio.BrowserSubProcess
 
             // The monitor starts before ExecuteProcess, which blocks, so the helper can end when
             // the watched process does.
-            _monitor = SetupParentProcessMonitor(args.ParseArguments()["--parentProcessId"].ToInteger());
+            _monitor = SetupParentProcessMonitor();
             
             try
             {
