@@ -189,13 +189,17 @@ namespace Microsoft.Office.Interop.Outlook
         object this[object Index] { get; }
     }
 
-    public interface Inspector
+    public interface InspectorEvents_10_Event
+    {
+        event InspectorEvents_10_CloseEventHandler Close;
+    }
+
+    public interface Inspector : InspectorEvents_10_Event
     {
         dynamic CurrentItem { get; }
         dynamic WordEditor { get; }
         OlWindowState WindowState { get; set; }
         void Activate();
-        event InspectorEvents_10_CloseEventHandler Close;
     }
 
     /// <summary>

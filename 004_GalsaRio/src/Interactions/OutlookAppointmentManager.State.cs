@@ -14,7 +14,7 @@ namespace GalsaRio.Interactions
             {
                 state = new AppointmentState(_contextManager, inspector);
                 _appointmentStates[inspector] = state;
-                inspector.Close += () => Inspector_Close(inspector);
+                ((InspectorEvents_10_Event)inspector).Close += () => Inspector_Close(inspector);
             }
 
             return state;
