@@ -35,11 +35,6 @@ namespace GalsaRio.IM.Host
             _stopped.WaitOne();
         }
 
-        public int Lock()
-        {
-            return Interlocked.Increment(ref _locks);
-        }
-
         public int Unlock()
         {
             var locks = Interlocked.Decrement(ref _locks);

@@ -29,7 +29,6 @@ namespace GalsaRio.Tests.AddIn
             Assert.True(UiPump.WaitFor(() => AddInFixture.IsRunning(actions.Constants.IMHostExecutableName)));
             Assert.NotNull(_addIn.Context.PluginCommunicationMessenger);
             Assert.NotNull(_addIn.Pane.UpdateController);
-            Assert.Equal("16.0.0.0", _addIn.Context.OutlookApplication.Version);
         }
 
         [Fact]

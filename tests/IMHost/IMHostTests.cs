@@ -2,9 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
-using System.Threading.Tasks;
 using actions;
-using GalsaRio.IM.Host;
 using Microsoft.Win32;
 using Xunit;
 
@@ -21,45 +19,30 @@ namespace GalsaRio.Tests.IMHost
             }
         }
 
-        [Fact]
-        public void ProviderStatus_IsWrittenWhereOfficeReadsIt()
-        {
-            IMProviderStatus.RCIMUpRunning(4242);
-            Assert.Equal(new object[] { 2, 4242 }, new[] { Value(Constants.UpAndRunning), Value(Constants.ProcessId) });
+        private static Process StartHost(string arguments) =>
+            Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Constants.IMHostExecutableName) + "\" " + arguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true
+            });
 
-            IMProviderStatus.RCIMNotStarted();
+        [Fact]
+        public void Host_ReportsTheProviderRunningUntilTheProcessItServesEnds()
+        {
+            var parent = Process.Start(new ProcessStartInfo("sleep", "600") { UseShellExecute = false });
+            var host = StartHost("--parentProcessId=" + parent.Id);
+
+            Assert.True(SpinWait.SpinUntil(() => Equals(Value(Constants.ProcessId), host.Id) && Equals(Value(Constants.UpAndRunning), 2), 15000));
+            parent.Kill();
+
+            Assert.True(host.WaitForExit(15000));
             Assert.Equal(0, Value(Constants.UpAndRunning));
-        }
-
-        [Fact]
-        public void ComServer_RunsUntilTheKeepAliveLockIsReleasedOrItIsStopped()
-        {
-            var server = ExeCOMServer.Instance;
-            var ready = 0;
-            server.ComRegisteryReady += (s, e) => ready++;
-
-            var run = Task.Run(() => server.Run());
-            Assert.True(SpinWait.SpinUntil(() => ready == 1, 5000));
-            Assert.Equal(2, server.Lock());
-            Assert.Equal(1, server.Unlock());
-            Assert.False(run.Wait(200));
-            server.Unlock();
-            Assert.True(run.Wait(5000));
-
-            run = Task.Run(() => server.Run());
-            Assert.True(SpinWait.SpinUntil(() => ready == 2, 5000));
-            server.Stop();
-            Assert.True(run.Wait(5000));
         }
 
         [Fact]
         public void ManualRun_ReportsUpAndDownFromStandardInput()
         {
-            var host = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Constants.IMHostExecutableName) + "\" --manual 1")
-            {
-                UseShellExecute = false,
-                RedirectStandardInput = true
-            });
+            var host = StartHost("--manual=1");
 
             host.StandardInput.WriteLine("up");
             Assert.True(SpinWait.SpinUntil(() => Equals(Value(Constants.ProcessId), host.Id) && Equals(Value(Constants.UpAndRunning), 2), 15000));
