@@ -10,7 +10,6 @@ namespace GalsaRio.IM.Host
     public class ExeCOMServer
     {
         private readonly ManualResetEvent _stopped = new ManualResetEvent(false);
-        private int _locks;
 
         public static ExeCOMServer Instance { get; } = new ExeCOMServer();
 
@@ -24,26 +23,21 @@ namespace GalsaRio.IM.Host
         public event EventHandler ComRegisteryReady;
 
         /// <summary>
-        /// Starts the server holding one keep-alive lock, and blocks until Stop or until the last
-        /// lock is released.
+        /// Starts the server holding its keep-alive lock, and blocks until Stop or Unlock.
         /// </summary>
         public void Run()
         {
             _stopped.Reset();
-            Interlocked.Exchange(ref _locks, 1);
             ComRegisteryReady?.Invoke(this, EventArgs.Empty);
             _stopped.WaitOne();
         }
 
-        public int Unlock()
+        /// <summary>
+        /// Releases the keep-alive lock, which ends Run.
+        /// </summary>
+        public void Unlock()
         {
-            var locks = Interlocked.Decrement(ref _locks);
-            if (locks == 0)
-            {
-                Stop();
-            }
-
-            return locks;
+            Stop();
         }
 
         public void Stop()
