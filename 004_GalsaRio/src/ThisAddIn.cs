@@ -363,7 +363,7 @@ namespace GalsaRio
             {
                 e.IsEnabled = false;
 
-                var ctiState = _contextManager.MainPaneControl.MainCTIState;
+                var ctiState = _contextManager.MainPaneControl?.MainCTIState;
                 if (ctiState == null)
                 {
                     return;

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using actions;
+using Chromium.Event;
 using Chromium.Remote;
 using Chromium.WebBrowser;
 using GalsaRio.Forms;
@@ -51,7 +52,7 @@ namespace GalsaRio.Tests.AddIn
             var expanded = _addIn.Pane.TaskPane.Width;
 
             _addIn.Emit("CollapseOrExpendPane", "{\"collapsed\":true}");
-            Assert.Equal(60, _addIn.Pane.TaskPane.Width);
+            Assert.Equal(70, _addIn.Pane.TaskPane.Width);
             _addIn.Emit("CollapseOrExpendPane", "{\"collapsed\":false}");
             Assert.Equal(expanded, _addIn.Pane.TaskPane.Width);
 
@@ -59,6 +60,20 @@ namespace GalsaRio.Tests.AddIn
             Assert.Equal(70, _addIn.Pane.TaskPane.Width);
             CallAsync("NotifyPanelResized", new { nextState = "Expanded" });
             Assert.Equal(expanded, _addIn.Pane.TaskPane.Width);
+        }
+
+        [Fact]
+        public void Popup_LoadsNoOutsidePageIntoThePanel()
+        {
+            var page = _addIn.Browser.Browser.MainFrame.Url;
+            var outside = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".html");
+            File.WriteAllText(outside, "<html></html>");
+            var popup = new CfxOnBeforePopupEventArgs { TargetUrl = new Uri(outside).AbsoluteUri };
+
+            _addIn.Ui(() => _addIn.Browser.LifeSpanHandler.RaiseBeforePopup(_addIn.Browser, popup));
+
+            Assert.True(popup.ReturnValue);
+            Assert.Equal(page, _addIn.Browser.Browser.MainFrame.Url);
         }
 
         [Fact]
@@ -159,6 +174,14 @@ namespace GalsaRio.Tests.AddIn
             var toggled = CallAsync("ToggleContactCardFeature", new { feature = "ClickToDial", isOn = true })["retVal"];
             Assert.Equal("On", (string)toggled["contactCardFeatures"]["clickToDial"]);
             Assert.Equal("rc", new ContactCardBinder().GetContactCardFeatureBrandCode(ContactCardFeatureType.ClickToDial));
+
+            // Before the IPC step has made the messenger, the toggle still gives the settings.
+            var messenger = _addIn.Context.PluginCommunicationMessenger;
+            _addIn.Context.PluginCommunicationMessenger = null;
+            var beforeIpc = CallAsync("ToggleContactCardFeature", new { feature = "ClickToDial", isOn = false });
+            _addIn.Context.PluginCommunicationMessenger = messenger;
+            Assert.True((bool)beforeIpc["isQueryCompleted"]);
+            Assert.Equal("Disabled", (string)beforeIpc["retVal"]["contactCardFeatures"]["clickToDial"]);
         }
 
         [Fact]

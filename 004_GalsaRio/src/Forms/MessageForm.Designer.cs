@@ -96,8 +96,16 @@ namespace GalsaRio.Forms
                 base.ShowDialog();
                 return;
             }
-            base.ShowDialog(System.Windows.Forms.Control.FromHandle(_ownerPointer));
+            base.ShowDialog(new OwnerWindow { Handle = _ownerPointer });
 
+        }
+
+        /// <summary>
+        /// The owner window by its handle, which may belong to a window that is not a managed control.
+        /// </summary>
+        private class OwnerWindow : IWin32Window
+        {
+            public IntPtr Handle { get; set; }
         }
 
         protected override void Dispose(bool disposing)

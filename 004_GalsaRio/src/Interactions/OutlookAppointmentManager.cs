@@ -480,6 +480,7 @@ namespace GalsaRio.Interactions
                 {
                     _messageForm.Reset();
                     _messageForm.Close();
+                    _messageForm.Dispose();
                     _messageForm = null;
                 }
 

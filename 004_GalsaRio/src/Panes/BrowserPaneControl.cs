@@ -124,9 +124,7 @@ namespace GalsaRio.Panes
 
                 if (isCurrentCollapsed)
                 {
-                    // Collapsing here uses the 60 constant, while a collapse request through the
-                    // resize notification uses the configured 70.
-                    TaskPane.Width = CollapseWidth;
+                    TaskPane.Width = collapsedWidth;
                 }
                 else
                 {

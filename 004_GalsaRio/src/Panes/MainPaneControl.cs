@@ -97,8 +97,9 @@ namespace GalsaRio.Panes
                 }
                 else
                 {
-                    // Other popup targets load in the same panel, replacing the current page.
-                    contentBrowser.LoadUrl(targetUrl);
+                    // Other popup targets open in the system browser, never in this panel, whose
+                    // page can call the add-in's methods.
+                    MainExports.OpenUrlInSystemBrowser(new { url = targetUrl });
                     handled = true;
                 }
             }

@@ -49,9 +49,8 @@ namespace GalsaRio.Panes.MainPane
 
         public void ConsoleLog(string title, object args = null)
         {
-            // Title goes inside a single-quoted script literal without escaping, so a quote in it
-            // breaks the call; a null args leaves an empty second argument.
-            this.ExecuteJavascript(string.Format("console.log('{0}', {1})", title, args?.ToJson()));
+            // Title goes in as a JSON string literal; a null args leaves an empty second argument.
+            this.ExecuteJavascript(string.Format("console.log({0}, {1})", title.ToJson(), args?.ToJson()));
         }
 
         public void NotifyBackendSettingsChanged(object backendSettingsResponseModelSet)

@@ -307,7 +307,7 @@ namespace GalsaRio.Panes.MainPane
                     _contextManager.ContactCardBinder.ToggleContactCardFeature(args.Feature,
                         args.IsOn ? ContactCardFeatureStatus.On : ContactCardFeatureStatus.Off,
                         branding.brandConfig.code);
-                    await _contextManager.PluginCommunicationMessenger?.NotifyOtherBrandBackendSettingsChanged();
+                    await (_contextManager.PluginCommunicationMessenger?.NotifyOtherBrandBackendSettingsChanged() ?? Task.CompletedTask);
                 }
 
                 return await GetBackendSettings();
