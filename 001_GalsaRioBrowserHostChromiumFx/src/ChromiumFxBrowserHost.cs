@@ -45,8 +45,6 @@ namespace GalsaRio.BrowserHost.ChromiumFx
             e.CommandLine.AppendSwitchWithValue(
                 "allow-access-from-files", "allow-access-from-files");
             e.CommandLine.AppendSwitchWithValue(
-                "allow-universal-access-from-files", "allow-universal-access-from-files");
-            e.CommandLine.AppendSwitchWithValue(
                 "enable-media-stream", "1");
         }
 

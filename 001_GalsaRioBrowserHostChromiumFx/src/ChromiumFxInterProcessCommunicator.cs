@@ -161,9 +161,11 @@ namespace GalsaRio.BrowserHost.ChromiumFx
                 catch (Exception ex)
                 {
                     // Failures are not rethrown; for async methods they reach the page through
-                    // errMsg and errStack with isQueryCompleted left false.
-                    outerErrMsg = ex.Message;
-                    outerErrStack = ex.StackTrace;
+                    // errMsg and errStack with isQueryCompleted left false. A synchronous method's
+                    // own exception comes wrapped by the reflection call.
+                    var error = (ex as TargetInvocationException)?.InnerException ?? ex;
+                    outerErrMsg = error.Message;
+                    outerErrStack = error.StackTrace;
                 }
 
                 if (isAnsyncMethod)
@@ -183,10 +185,15 @@ namespace GalsaRio.BrowserHost.ChromiumFx
                 }
                 else
                 {
-                    // Synchronous results go back as the call's return value; async results travel
-                    // only through the posted callback.
+                    // Synchronous results go back as the call's return value, and a failure as the
+                    // exception the page's call throws; async results travel only through the
+                    // posted callback.
                     var v8Val = TryConvertToV8Value(retVal);
                     ctx.ReturnValueSetter(v8Val);
+                    if (!isQueryCompleted)
+                    {
+                        ctx.ExceptionSetter(outerErrMsg);
+                    }
                 }
             };
         }
@@ -339,6 +346,7 @@ namespace GalsaRio.BrowserHost.ChromiumFx
             {
                 CallbackPost = (callbackId, parameters) => Exports?.PostCallback(callbackId, parameters),
                 ReturnValueSetter = (val) => e.SetReturnValue(val as CfrV8Value),
+                ExceptionSetter = (message) => e.Exception = message,
                 CurrentRemoteCallContext = ((CfrObject)e.Object).CreateRemoteCallContext(),
                 Functions = e.Arguments.Where(it => it.IsFunction)
             });

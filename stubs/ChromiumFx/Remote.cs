@@ -168,5 +168,10 @@ namespace Chromium.Remote.Event
         {
             ReturnValue = returnValue;
         }
+
+        /// <summary>
+        /// The message of the exception the page's call throws, when set.
+        /// </summary>
+        public string Exception { get; set; }
     }
 }

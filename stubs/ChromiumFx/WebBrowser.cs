@@ -137,12 +137,17 @@ namespace Chromium.WebBrowser
 
         /// <summary>
         /// What the page's call does: raises Execute with the arguments and gives back the value
-        /// the handler set.
+        /// the handler set, or throws the exception it set.
         /// </summary>
         public CfrV8Value Invoke(params CfrV8Value[] arguments)
         {
             var e = new CfrV8HandlerExecuteEventArgs(CfrV8Value.CreateObject(null), arguments);
             Execute?.Invoke(this, e);
+            if (e.Exception != null)
+            {
+                throw new Exception(e.Exception);
+            }
+
             return e.ReturnValue;
         }
     }

@@ -35,6 +35,9 @@ namespace GalsaRio.Tests.BrowserHost
             public bool IsReady(string args) => args == "{\"x\":1}";
 
             [ClientMethod]
+            public bool IsBroken(string args) => throw new InvalidOperationException("no line");
+
+            [ClientMethod]
             public Task<string> Lookup(LookupPayload payload) => Task.FromResult("found " + payload.Name);
 
             [ClientMethod]
@@ -69,6 +72,7 @@ namespace GalsaRio.Tests.BrowserHost
             Assert.Equal(true, Emit(controller, "IsReady", "{\"x\":1}").Value);
             Assert.Equal(false, Emit(controller, "IsReady").Value);
             Assert.Null(Emit(controller, "NotForThePage"));
+            Assert.Equal("no line", Assert.ThrowsAny<Exception>(() => Emit(controller, "IsBroken")).Message);
         }
 
         [Fact]
@@ -112,6 +116,7 @@ namespace GalsaRio.Tests.BrowserHost
             controller.Events.BrowserLoadingEnd += (s, e) => events.Add("end " + e.HttpStatusCode);
             controller.Events.BrowserLoadingError += (s, e) => events.Add("error " + e.FailedUrl);
             var page = Path.GetTempFileName();
+            Assert.DoesNotContain("allow-universal-access-from-files", ChromiumWebBrowser.CommandLine.Switches.Keys);
 
             controller.LoadUrl(page + "?brandId=rc");
             controller.LoadUrl(page + ".missing");

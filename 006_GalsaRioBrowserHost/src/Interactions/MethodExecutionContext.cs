@@ -14,6 +14,8 @@ namespace GalsaRio.BrowserHost.Interactions
 
 		public Action<object> ReturnValueSetter { get; set; }
 
+		public Action<string> ExceptionSetter { get; set; }
+
 		public Action<string, string> CallbackPost { get; set; }
 
 		public object Functions { get; set; }
