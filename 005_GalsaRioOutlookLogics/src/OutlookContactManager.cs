@@ -327,6 +327,7 @@ namespace GalsaRio.OutlookLogics
                                         else if (contact == null)
                                         {
                                             errors.Add(new { EntryName = entryName, EntryType = entryType, Address = address, UserType = userType });
+                                            Marshal.ReleaseComObject(recipient);
                                         }
                                     }
                                     catch
@@ -345,17 +346,17 @@ namespace GalsaRio.OutlookLogics
                             Marshal.ReleaseComObject(entry);
                         }
                     }
+                }
 
-                    // The default Contacts folder is read only for the account owning the
-                    // session's current user, once per selected address list.
-                    if (accountId == currentPoperAccountId)
+                // The default Contacts folder is read only for the account owning the
+                // session's current user, once after its address lists.
+                if (accountId == currentPoperAccountId)
+                {
+                    var defaultContactFolder = _outlookApp.Session.GetDefaultFolder(OlDefaultFolders.olFolderContacts) as Folder;
+                    if (defaultContactFolder != null)
                     {
-                        var defaultContactFolder = _outlookApp.Session.GetDefaultFolder(OlDefaultFolders.olFolderContacts) as Folder;
-                        if (defaultContactFolder != null)
-                        {
-                            PopulateContacts(defaultContactFolder, collect);
-                            Marshal.ReleaseComObject(defaultContactFolder);
-                        }
+                        PopulateContacts(defaultContactFolder, collect);
+                        Marshal.ReleaseComObject(defaultContactFolder);
                     }
                 }
 
@@ -446,7 +447,8 @@ namespace GalsaRio.OutlookLogics
         {
             if (folder.DefaultItemType == OlItemType.olContactItem)
             {
-                foreach (var item in folder.Items)
+                var items = folder.Items;
+                foreach (var item in items)
                 {
                     if (item is ContactItem)
                     {
@@ -456,7 +458,9 @@ namespace GalsaRio.OutlookLogics
                             postContact(MapToContactModel(contact));
                         }
                     }
+                    Marshal.ReleaseComObject(item);
                 }
+                Marshal.ReleaseComObject(items);
             }
         }
 

@@ -1,6 +1,7 @@
 using System.Linq;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Office.Interop.Word;
+using Application = Microsoft.Office.Interop.Outlook.Application;
 
 namespace GalsaRio.OutlookLogics
 {
@@ -27,8 +28,8 @@ namespace GalsaRio.OutlookLogics
 
             var documentSelection = document.Application.Selection;
             var selection = documentSelection.Text;
-            // StartIsActive is false when the selection was extended forward.
-            if (!documentSelection.StartIsActive && documentSelection.Hyperlinks != null && documentSelection.Hyperlinks.Count > 0)
+            // StartIsActive is true when the selection was extended backward.
+            if (documentSelection.StartIsActive && documentSelection.Hyperlinks != null && documentSelection.Hyperlinks.Count > 0)
             {
                 var s = documentSelection;
                 var first = s.Hyperlinks.OfType<Hyperlink>().FirstOrDefault();

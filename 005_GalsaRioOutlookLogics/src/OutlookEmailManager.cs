@@ -19,10 +19,12 @@ namespace GalsaRio.OutlookLogics
         {
             List<string> results = new List<string>();
             var folder = _outlookApp.GetNamespace("MAPI").GetDefaultFolder(OlDefaultFolders.olFolderInbox) as Folder;
-            folder.Items.Sort("[ReceivedTime]", true);
+            // Each read of folder.Items gives a new collection, so the sorted one is kept.
+            var items = folder.Items;
+            items.Sort("[ReceivedTime]", true);
             // Single quotes are doubled so an address containing an apostrophe cannot end the
             // filter string.
-            var inboxItems = folder.Items.Restrict("[SenderEmailAddress]='" + email?.Replace("'", "''") + "'");
+            var inboxItems = items.Restrict("[SenderEmailAddress]='" + email?.Replace("'", "''") + "'");
             int maxResults = 10;
             if (inboxItems != null && inboxItems.Count > 0)
             {

@@ -43,9 +43,9 @@ namespace GalsaRio.OutlookLogics
                     var today = DateTime.Today;
                     var startDate = today;
 
-                    // Each character covers 3 minutes starting at startDate. Passing true returns
+                    // Each character covers an hour starting at startDate. Passing true returns
                     // status digits instead of only free/busy flags.
-                    var outlookFreeBusy = recipient.AddressEntry.GetFreeBusy(startDate, 3, true);
+                    var outlookFreeBusy = recipient.AddressEntry.GetFreeBusy(startDate, 60, true);
                     ContactFreeBusy freebusy = ParseFreeBusy(outlookFreeBusy, startDate);
                     presences.Add(new ContactPresenceModel
                     {
@@ -64,12 +64,13 @@ namespace GalsaRio.OutlookLogics
         }
 
         /// <summary>
-        /// Builds up to 11 hourly entries from the characters after the first 8. A string shorter
-        /// than 9 characters yields an empty result.
+        /// Builds up to 11 hourly entries from the characters after the first 8, which are the 8
+        /// hours from startDate. A string shorter than 9 characters yields an empty result.
         /// </summary>
         public static ContactFreeBusy ParseFreeBusy(string freeBusyString, DateTime startDate)
         {
             ContactFreeBusy freebusy = new ContactFreeBusy();
+            startDate = startDate.AddHours(8);
             foreach (var value in freeBusyString.Skip(8).Take(11))
             {
                 freebusy.Add(startDate.Hour, value.ToString());

@@ -48,7 +48,7 @@ if (typeof(_phoneInteractor) !== 'undefined') {{
             {
                 FileName = shellCommand.Replace("\"--url=%1\"", string.Empty).Trim(),
                 Arguments = $"\"--url={meetingUrl?.Replace("\"", string.Empty)}\""
-            });
+            })?.Dispose();
             return true;
         }
 

@@ -446,7 +446,7 @@ namespace Microsoft.Office.Interop.Outlook
         public ContactItem Contact { get; set; }
 
         /// <summary>
-        /// Outlook's free/busy digits from midnight of the day asked for, one a time slot.
+        /// Outlook's free/busy digits from midnight of the day asked for, one an hour.
         /// </summary>
         public string FreeBusy { get; set; } = string.Empty;
 
@@ -456,7 +456,10 @@ namespace Microsoft.Office.Interop.Outlook
 
         public ExchangeUser GetExchangeUser() => Contact == null ? this : null;
 
-        public string GetFreeBusy(DateTime Start, int MinPerChar, object CompleteFormat) => FreeBusy;
+        /// <summary>
+        /// The hourly digits, each repeated for the slots of MinPerChar minutes in its hour.
+        /// </summary>
+        public string GetFreeBusy(DateTime Start, int MinPerChar, object CompleteFormat) => string.Concat(FreeBusy.Select(x => new string(x, 60 / MinPerChar)));
     }
 
     public class FolderClass : Folder
@@ -470,7 +473,10 @@ namespace Microsoft.Office.Interop.Outlook
 
         public OutlookList<object> ItemList { get; } = new OutlookList<object>();
 
-        public Items Items => ItemList;
+        /// <summary>
+        /// A new collection over the folder's items at each call, as Outlook gives.
+        /// </summary>
+        public Items Items => new OutlookList<object>(ItemList);
     }
 
     public class AttachmentClass : Attachment

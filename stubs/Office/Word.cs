@@ -6,17 +6,16 @@ using System.Collections.Generic;
 namespace Microsoft.Office.Interop.Word
 {
     /// <summary>
-    /// Word's application object, under its interop interface name _Application so that it does
-    /// not clash with Outlook's Application where both namespaces are used.
+    /// Word's application object; its name is Outlook's too, as in the interop assemblies.
     /// </summary>
-    public interface _Application
+    public interface Application
     {
         Selection Selection { get; }
     }
 
     public interface Document
     {
-        _Application Application { get; }
+        Application Application { get; }
     }
 
     public interface Selection
@@ -39,9 +38,9 @@ namespace Microsoft.Office.Interop.Word
     /// <summary>
     /// A document with its selection; Word's application object is the document itself here.
     /// </summary>
-    public class DocumentClass : Document, _Application, Selection
+    public class DocumentClass : Document, Application, Selection
     {
-        public _Application Application => this;
+        public Application Application => this;
 
         public Selection Selection => this;
 

@@ -84,16 +84,17 @@ namespace GalsaRio.Tests.OutlookLogics
         [Fact]
         public void Presences_ComeFromEachContactsFreeBusyString()
         {
-            _account.AllUsers.Entries.Add(new AddressEntryClass { Name = "Bob", Address = "bob@example.com", FreeBusy = new string('0', 8) + new string('2', 11) });
+            _account.AllUsers.Entries.Add(new AddressEntryClass { Name = "Bob", Address = "bob@example.com", FreeBusy = new string('1', 8) + new string('2', 11) + new string('3', 5) });
             var presences = new OutlookPresenceManager(_outlook, new OutlookContactManager(_outlook, _settings));
 
             var result = presences.GetPresences(new[] { "bob@example.com" });
 
             Assert.Equal("bob@example.com", result.Single().Id);
-            Assert.Equal(DateTime.Now.Hour <= 10 ? "2" : null, result.Single().Presence);
+            Assert.Equal(DateTime.Now.Hour >= 8 && DateTime.Now.Hour <= 18 ? "2" : null, result.Single().Presence);
             var freeBusy = OutlookPresenceManager.ParseFreeBusy("00000000" + "0123", DateTime.Today);
-            Assert.Equal("2", freeBusy.GetCurrent(DateTime.Today.AddHours(2).AddMinutes(30)));
-            Assert.Null(freeBusy.GetCurrent(DateTime.Today.AddHours(4)));
+            Assert.Equal("2", freeBusy.GetCurrent(DateTime.Today.AddHours(10).AddMinutes(30)));
+            Assert.Null(freeBusy.GetCurrent(DateTime.Today.AddHours(2)));
+            Assert.Null(freeBusy.GetCurrent(DateTime.Today.AddHours(12)));
             Assert.Null(OutlookPresenceManager.ParseFreeBusy("0000000", DateTime.Today).GetCurrent(DateTime.Today));
         }
     }

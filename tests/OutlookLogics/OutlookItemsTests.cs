@@ -40,12 +40,12 @@ namespace GalsaRio.Tests.OutlookLogics
             new MailItemClass(_outlook) { WordEditor = inspected }.Display();
             Assert.Equal("Ann Lee", OutlookDocument.GetSelectionText(_outlook));
 
-            var selected = new DocumentClass { Text = "call 555 0100 now", StartIsActive = false };
+            var selected = new DocumentClass { Text = "call 555 0100 now", StartIsActive = true };
             selected.HyperlinkList.Add(new HyperlinkClass { TextToDisplay = " 555 0100 " });
             _outlook.Explorer.SelectedItems.Add(new MailItemClass(_outlook) { WordEditor = selected });
             Assert.Equal("555 0100", OutlookDocument.GetSelectionText(_outlook));
 
-            selected.StartIsActive = true;
+            selected.StartIsActive = false;
             Assert.Equal("call 555 0100 now", OutlookDocument.GetSelectionText(_outlook));
         }
 
