@@ -1,4 +1,6 @@
 using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Windows.Forms;
 using GalsaRio.Infrastructure;
 using GalsaRio.Settings;
 using Xunit;
@@ -22,10 +24,26 @@ namespace GalsaRio.Tests
         /// The logger is set up as the programs set it up, before any test uses it, so that it
         /// writes where Logger.DefaultLogsPath says.
         /// </summary>
+        /// <summary>
+        /// Under Mono the posts of every thread's Windows Forms context go to the thread that made
+        /// the first one, so that is a thread whose message loop runs as long as the tests do, as a
+        /// program's UI thread does.
+        /// </summary>
         [ModuleInitializer]
         internal static void Initialize()
         {
             Logger.Init(new Logger.Options { LogsTag = "[tests]", LogsPath = new SettingHub().Paths.GetLogsFolder() });
+            var ready = new ManualResetEvent(false);
+            var ui = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                ready.Set();
+                Application.Run();
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.IsBackground = true;
+            ui.Start();
+            ready.WaitOne();
         }
     }
 }
