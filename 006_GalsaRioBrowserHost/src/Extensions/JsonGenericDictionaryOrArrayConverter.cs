@@ -41,10 +41,8 @@ namespace GalsaRio.BrowserHost.Extensions
 
 			if (tokenType == JsonToken.StartArray)
 			{
-				// A fresh serializer is used here, so the caller's settings and converters do not
-				// apply to array items.
-				var serializer1 = new JsonSerializer();
-				var list = serializer1.Deserialize<KeyValuePair<TKey, TValue>[]>(reader);
+				// The caller's serializer reads the items, so its settings and converters apply.
+				var list = serializer.Deserialize<KeyValuePair<TKey, TValue>[]>(reader);
 				// A JSON null array returns the original existingValue, which may itself be null.
 				if (list == null)
 					return existingValue;
