@@ -35,13 +35,13 @@ namespace GalsaRio.Infrastructure
         /// </summary>
         public static bool IsDirectoryWritable(this string directory, bool ensureDirectory = true)
         {
-            if (ensureDirectory)
-            {
-                directory.EnsureDirectory();
-            }
-
             try
             {
+                if (ensureDirectory)
+                {
+                    directory.EnsureDirectory();
+                }
+
                 // Create a random file that is deleted on close
                 using (
                     var stream = File.Create(Path.Combine(directory, Path.GetRandomFileName()), 1,

@@ -44,8 +44,10 @@ namespace GalsaRio.Tests.Infrastructure
         [Fact]
         public void FileLogger_Clear_RemovesDatedFilesPastTheKeptDaysOnly()
         {
-            var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            // A folder relative to the working folder, not made before the first log.
+            var folder = Guid.NewGuid().ToString();
             var logger = new FileLogger(folder, new FileLogger.Options { FileName = "app.log", FileByDate = true, KeepDays = 30 });
+            logger.Clear();
             logger.Info("today");
             var old = Path.Combine(folder, "app-" + LoggerHelper.GetDateName(DateTime.Today.AddDays(-31)) + ".log");
             var recent = Path.Combine(folder, "app-" + LoggerHelper.GetDateName(DateTime.Today.AddDays(-30)) + ".log");

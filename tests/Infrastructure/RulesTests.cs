@@ -55,5 +55,14 @@ namespace GalsaRio.Tests.Infrastructure
             Assert.Equal(string.Empty, query["brandAppId"]);
             Assert.Equal("v", "k=v".GetQueryCollection()["k"]);
         }
+
+        [Fact]
+        public void IsDirectoryWritable_IsFalseWhereTheDirectoryCannotBeMade()
+        {
+            var file = System.IO.Path.GetTempFileName();
+
+            Assert.False(System.IO.Path.Combine(file, "logs").IsDirectoryWritable());
+            Assert.True(System.IO.Path.GetTempPath().IsDirectoryWritable());
+        }
     }
 }

@@ -69,9 +69,11 @@ namespace GalsaRio.Infrastructure.Loggers
 
         public override void Clear()
         {
-            if (_options.KeepDays != null)
+            // The folder is made with the first log, so before it there is nothing to clear.
+            if (_options.KeepDays != null && Directory.Exists(_filePath))
             {
                 var today = DateTime.Today;
+                // Each file name comes with the folder in front of it.
                 foreach (var fileName in Directory.GetFiles(_filePath, "*" + GetFileExtension(), SearchOption.TopDirectoryOnly))
                 {
                     try
@@ -79,7 +81,7 @@ namespace GalsaRio.Infrastructure.Loggers
                         var fileDate = LoggerHelper.GetFileDate(fileName);
                         if (fileDate == null)
                         {
-                            var info = new FileInfo(Path.Combine(_filePath, fileName));
+                            var info = new FileInfo(fileName);
                             fileDate = info.CreationTime.Date;
                         }
 
@@ -87,7 +89,7 @@ namespace GalsaRio.Infrastructure.Loggers
                         {
                             if ((today - fileDate.Value).TotalDays > _options.KeepDays)
                             {
-                                File.Delete(Path.Combine(_filePath, fileName));
+                                File.Delete(fileName);
                             }
                         }
                     }

@@ -38,14 +38,14 @@ namespace GalsaRio.Infrastructure.Processors
             var jointArgs = new List<string>(args ?? Enumerable.Empty<string>());
             jointArgs.Insert(0, $"--parentProcessId={appId}");
 
-            var process = ProcessorStarter.Create(ExecutablePath, jointArgs, WithUI);
+            using var process = ProcessorStarter.Create(ExecutablePath, jointArgs, WithUI);
             var started = process.Start();
-            ProcessId = process.Id;
             if (!started)
             {
                 return StartStatus.Unknown;
             }
 
+            ProcessId = process.Id;
             return StartStatus.NewProcessStarted;
         }
 
@@ -55,7 +55,7 @@ namespace GalsaRio.Infrastructure.Processors
             {
                 try
                 {
-                    var process = ProcessExtensions.GetProcessById(ProcessId.Value);
+                    using var process = ProcessExtensions.GetProcessById(ProcessId.Value);
                     if (process != null)
                     {
                         process.Kill();
@@ -90,6 +90,8 @@ namespace GalsaRio.Infrastructure.Processors
                 {
                     // Do nothing
                 }
+
+                process.Dispose();
             }
 
             if (killCount > 0 && ProcessId != null)
