@@ -168,9 +168,8 @@ namespace GalsaRio.IM.Host
             string cmd = string.Empty;
             while (cmd != "exit")
             {
-                // ReadLine returns null at end of input, which never equals "exit", so the loop
-                // keeps going after stdin closes.
-                cmd = Console.ReadLine();
+                // ReadLine returns null at end of input, which ends the loop as "exit" does.
+                cmd = Console.ReadLine() ?? "exit";
                 if (cmd == "up")
                 {
                     IMProviderStatus.RCIMUpRunning(pid);
