@@ -82,15 +82,17 @@ namespace actions
             var previousDefaultIMApp = string.Empty;
             using (var key = Registry.CurrentUser.CreateSubKey(Constants.IMProvidersKey))
             {
-                // If RCIM is already the default, calling this again records RCIM itself as the
-                // previous app.
+                // If RCIM is already the default, the previous app saved before is kept.
                 previousDefaultIMApp = key.GetValue(Constants.DefaultIMApp, string.Empty).ToString();
                 key.SetValue(Constants.DefaultIMApp, Constants.RCIM, RegistryValueKind.String);
             }
 
             using (var key = Registry.CurrentUser.CreateSubKey(Constants.RCIMKey))
             {
-                key.SetValue(Constants.PreviousDefaultIMApp, previousDefaultIMApp, RegistryValueKind.String);
+                if (previousDefaultIMApp != Constants.RCIM)
+                {
+                    key.SetValue(Constants.PreviousDefaultIMApp, previousDefaultIMApp, RegistryValueKind.String);
+                }
             }
             return this;
         }
