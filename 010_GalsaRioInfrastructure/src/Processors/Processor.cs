@@ -38,14 +38,17 @@ namespace GalsaRio.Infrastructure.Processors
             var jointArgs = new List<string>(args ?? Enumerable.Empty<string>());
             jointArgs.Insert(0, $"--parentProcessId={appId}");
 
-            using var process = ProcessorStarter.Create(ExecutablePath, jointArgs, WithUI);
-            var started = process.Start();
-            if (!started)
+            using (var process = ProcessorStarter.Create(ExecutablePath, jointArgs, WithUI))
             {
-                return StartStatus.Unknown;
+                var started = process.Start();
+                if (!started)
+                {
+                    return StartStatus.Unknown;
+                }
+
+                ProcessId = process.Id;
             }
 
-            ProcessId = process.Id;
             return StartStatus.NewProcessStarted;
         }
 
@@ -55,14 +58,16 @@ namespace GalsaRio.Infrastructure.Processors
             {
                 try
                 {
-                    using var process = ProcessExtensions.GetProcessById(ProcessId.Value);
-                    if (process != null)
+                    using (var process = ProcessExtensions.GetProcessById(ProcessId.Value))
                     {
-                        process.Kill();
-                        process.WaitForExit();
-                        ProcessId = null;
+                        if (process != null)
+                        {
+                            process.Kill();
+                            process.WaitForExit();
+                            ProcessId = null;
 
-                        return true;
+                            return true;
+                        }
                     }
                 }
                 catch
