@@ -428,13 +428,14 @@ namespace GalsaRio.OutlookLogics
 
 
         /// <summary>
-        /// A null name becomes an empty string so the contact fields are never null.
+        /// A null name becomes an empty string so the contact fields are never null; an apostrophe
+        /// is escaped with a backslash.
         /// </summary>
         private static string Cleanup(string name)
         {
             if (name == null) return "";
             if (name.IndexOf('\'') > -1)
-                return name.Replace("\'", "\'");
+                return name.Replace("\'", "\\'");
             return name;
         }
 
