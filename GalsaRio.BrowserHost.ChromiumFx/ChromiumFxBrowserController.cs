@@ -5,8 +5,6 @@ using Chromium;
 using Chromium.Event;
 using GalsaRio.BrowserHost.ContextMenus;
 using GalsaRio.BrowserHost.EventHandling;
-using WebBrowserLoadErrorEventArgs = GalsaRio.BrowserHost.EventHandling.BrowserLoadingErrorEventArgs;
-using WebBrowserLoadStartEventArgs = GalsaRio.BrowserHost.EventHandling.BrowserLoadingStartedEventArgs;
 using Logger = GalsaRio.Infrastructure.Logger;
 
 namespace GalsaRio.BrowserHost.ChromiumFx
@@ -20,10 +18,10 @@ namespace GalsaRio.BrowserHost.ChromiumFx
         public ChromiumFxBrowserController(Chromium.WebBrowser.ChromiumWebBrowser core)
         {
             _core = core;
-            _hookEvents();
+            HookEvents();
         }
 
-        private void _hookEvents()
+        private void HookEvents()
         {
             if (_core != null)
             {
@@ -58,7 +56,6 @@ namespace GalsaRio.BrowserHost.ChromiumFx
             catch (Exception ex)
             {
                 Logger.Instance.Error(nameof(FixTouchScreenDeviceInputIssue), ex);
-                return;
             }
         }
 
@@ -100,7 +97,7 @@ namespace GalsaRio.BrowserHost.ChromiumFx
         private void LoadHandler_LoadError(object sender, CfxOnLoadErrorEventArgs e)
         {
             Events.OnLoadError(
-                sender, new WebBrowserLoadErrorEventArgs
+                sender, new BrowserLoadingErrorEventArgs
                 {
                     ErrorCode = (int)e.ErrorCode,
                     ErrorText = e.ErrorText,
@@ -112,7 +109,7 @@ namespace GalsaRio.BrowserHost.ChromiumFx
         {
             Events.OnLoadStarted(
                 sender,
-                new WebBrowserLoadStartEventArgs
+                new BrowserLoadingStartedEventArgs
                 {
                     FrameName = e.Frame.Name,
                     Url = e.Frame.Url
@@ -168,15 +165,15 @@ namespace GalsaRio.BrowserHost.ChromiumFx
             TJsFunctionsHandler exports)
             where TJsFunctionsHandler : Infrastructure.Interactions.IJsFunctionsHandler
         {
-            var promotion =
+            var communicator =
                 new ChromiumFxInterProcessCommunicator<TJsFunctionsHandler>(exports, _core);
 
-            promotion.UnHandledExceptionOccured += (o, e) =>
+            communicator.UnHandledExceptionOccured += (o, e) =>
             {
                 Events.OnInterProcessExecutionExceptionOccured(this, e);
             };
 
-            return promotion;
+            return communicator;
         }
 
         public void Dispose()

@@ -32,7 +32,7 @@ namespace GalsaRio.BrowserHost.ChromiumFx
             _exports = exports;
             _browser = browser;
             _interactionJsObject = _browser.GlobalObject.AddObject(Exports.Entry.Scope);
-            _interactionJsObject.AddFunction(Exports.Entry.FunctionName).Execute += InteractionManager_Execute;
+            _interactionJsObject.AddFunction(Exports.Entry.FunctionName).Execute += InteractionFunction_Execute;
 
             InitFunctions<TExports>();
         }
@@ -89,26 +89,25 @@ namespace GalsaRio.BrowserHost.ChromiumFx
 
                 // A return type is treated as async when it has a GetAwaiter method, so Task and
                 // Task<T> both qualify.
-                var isAnsyncMethod = item.ReturnType.GetMethod(nameof(Task.GetAwaiter)) != null;
+                var isAsyncMethod = item.ReturnType.GetMethod(nameof(Task.GetAwaiter)) != null;
                 
                 //  The callbackId should always be provided.
                 string callbackId = null;
-                if (isAnsyncMethod)
+                if (isAsyncMethod)
                 {
                     if (methodParameters != null && methodParameters.Length > 0)
                     {
-                        // Despite the name, this reads the first converted parameter, not the
-                        // last; it either derives from ClientMethodAsyncRequestPayloadBase or is
-                        // read dynamically, and in that case a missing callbackId member throws at
-                        // run time.
-                        dynamic lastParam = methodParameters[0];
-                        if (lastParam is ClientMethodAsyncRequestPayloadBase)
+                        // The first converted parameter either derives from
+                        // ClientMethodAsyncRequestPayloadBase or is read dynamically, and in that
+                        // case a missing callbackId member throws at run time.
+                        dynamic firstParam = methodParameters[0];
+                        if (firstParam is ClientMethodAsyncRequestPayloadBase)
                         {
-                            callbackId = ((ClientMethodAsyncRequestPayloadBase)lastParam)?.CallbackId;
+                            callbackId = ((ClientMethodAsyncRequestPayloadBase)firstParam)?.CallbackId;
                         }
                         else
                         {
-                            callbackId = lastParam.callbackId;
+                            callbackId = firstParam.callbackId;
                         }
                     }
                     else
@@ -125,14 +124,13 @@ namespace GalsaRio.BrowserHost.ChromiumFx
                     }
                 }
 
-                var outerRetVal = string.Empty;
                 var outerErrMsg = string.Empty;
                 var outerErrStack = string.Empty;
                 var isQueryCompleted = false;
                 object retVal = null;
                 try
                 {
-                    if (isAnsyncMethod)
+                    if (isAsyncMethod)
                     {
                         if (item.ReturnType.IsGenericType)
                         {
@@ -168,7 +166,7 @@ namespace GalsaRio.BrowserHost.ChromiumFx
                     outerErrStack = error.StackTrace;
                 }
 
-                if (isAnsyncMethod)
+                if (isAsyncMethod)
                 {
                     // The callback post is wrapped in the remote call context captured at entry,
                     // because after the await this code may be running on a different thread.
@@ -224,8 +222,7 @@ namespace GalsaRio.BrowserHost.ChromiumFx
             else if(json.Type == JTokenType.Property)
             {
                 var val = ((JProperty)json).Value;
-                var jType = val.Type;
-                switch(jType)
+                switch(val.Type)
                 {
                     case JTokenType.String:
                         cfrVal = CfrV8Value.CreateString(val.Value<string>());
@@ -335,7 +332,7 @@ namespace GalsaRio.BrowserHost.ChromiumFx
             }
         }
 
-        private void InteractionManager_Execute(object sender, CfrV8HandlerExecuteEventArgs e)
+        private void InteractionFunction_Execute(object sender, CfrV8HandlerExecuteEventArgs e)
         {
             // A missing or null first argument gives an empty method name.
             var funcName = e.Arguments != null && e.Arguments.Length > 0 && e.Arguments[0] != null
@@ -347,7 +344,7 @@ namespace GalsaRio.BrowserHost.ChromiumFx
                 CallbackPost = (callbackId, parameters) => Exports?.PostCallback(callbackId, parameters),
                 ReturnValueSetter = (val) => e.SetReturnValue(val as CfrV8Value),
                 ExceptionSetter = (message) => e.Exception = message,
-                CurrentRemoteCallContext = ((CfrObject)e.Object).CreateRemoteCallContext(),
+                CurrentRemoteCallContext = e.Object.CreateRemoteCallContext(),
                 Functions = e.Arguments.Where(it => it.IsFunction)
             });
         }

@@ -1,5 +1,4 @@
 using System;
-
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
@@ -22,7 +21,7 @@ namespace GalsaRio.BrowserHost.ChromiumFx
         /// Engine menu ids for back, forward, print and view source, stripped from every
         /// right-click menu.
         /// </summary>
-        int[] _contextMenuShouldRemoved = new int[] { BACK_MENU_COMMAND_ID, FORWARD_MENU_COMMAND_ID, PRINT_MENU_COMMAND_ID, VIEW_SOURCE_MENU_COMMAND_ID };
+        int[] _menuCommandIdsToRemove = new int[] { BACK_MENU_COMMAND_ID, FORWARD_MENU_COMMAND_ID, PRINT_MENU_COMMAND_ID, VIEW_SOURCE_MENU_COMMAND_ID };
 
         private readonly ChromiumFxBrowserController _controller;
         private readonly List<CustomizedContextMenuItem> _others;
@@ -38,9 +37,9 @@ namespace GalsaRio.BrowserHost.ChromiumFx
 
         private void ContextMenuHandler_OnContextMenuCommand(object sender, CfxOnContextMenuCommandEventArgs e)
         {
-            // Ids 1000 to 1002 are handled here ahead of the registered items, so an added item
+            // The inspect, reload and attach-debugger ids are handled here ahead of the registered items, so an added item
             // reusing one of them never reaches its own handler.
-            if (e.CommandId == 1000)
+            if (e.CommandId == CommandIds.ContextCommand_Inspect)
             {
                 CfxWindowInfo info = new CfxWindowInfo();
                 // Opens developer tools in its own top-level window with no parent, at 200,200 and
@@ -55,14 +54,14 @@ namespace GalsaRio.BrowserHost.ChromiumFx
 
                 _browser.BrowserHost.ShowDevTools(info, new CfxClient(), new CfxBrowserSettings(), null);
             }
-            else if (e.CommandId == 1001)
+            else if (e.CommandId == CommandIds.ContextCommand_Reload)
             {
                 e.Browser.Reload();
                 // Reports the main frame's address and name so the controller can react to the
                 // reload.
                 _controller.OnBrowserReloaded(e.Browser.MainFrame.Url, e.Browser.MainFrame.Name);
             }
-            else if (e.CommandId == 1002)
+            else if (e.CommandId == CommandIds.ContextCommand_AttacheDebugger)
             {
                 // Debugger.Launch is only called when no debugger is already attached.
                 if (!Debugger.IsAttached)
@@ -106,18 +105,18 @@ namespace GalsaRio.BrowserHost.ChromiumFx
 
             foreach (var item in _others)
             {
-                var i = item.Creator.Invoke(e);
-                model.AddItem(i.Id, i.Label);
+                var menuItem = item.Creator.Invoke(e);
+                model.AddItem(menuItem.Id, menuItem.Label);
                 // Stores the id produced by the creator so the command handler can match the later
                 // click back to this item.
-                item.Id = i.Id;
+                item.Id = menuItem.Id;
 
             }
         }
 
         private CfxMenuModel RemoveMenus(CfxMenuModel model)
         {
-            foreach (var id in _contextMenuShouldRemoved)
+            foreach (var id in _menuCommandIdsToRemove)
             {
                 var index = model.GetIndexOf(id);
                 model.RemoveAt(index);

@@ -7,7 +7,6 @@ using Chromium.Event;
 using Chromium.WebBrowser;
 using Chromium.WebBrowser.Event;
 using GalsaRio.Infrastructure;
-using CefRuntime = Chromium.CfxRuntime;
 
 namespace GalsaRio.BrowserHost.ChromiumFx
 {
@@ -32,7 +31,7 @@ namespace GalsaRio.BrowserHost.ChromiumFx
 
             _initOptions = options;
 
-            CefRuntime.LibCefDirPath = _paths.CefLibPath();
+            CfxRuntime.LibCefDirPath = _paths.CefLibPath();
             ChromiumWebBrowser.OnBeforeCfxInitialize += ChromiumWebBrowser_OnBeforeCfxInitialize;
             ChromiumWebBrowser.OnBeforeCommandLineProcessing +=
                 ChromiumWebBrowser_OnBeforeCommandLineProcessing;
@@ -83,32 +82,32 @@ namespace GalsaRio.BrowserHost.ChromiumFx
 
         public void ExecuteProcess()
         {
-            CefRuntime.LibCefDirPath = _paths.CefLibPath();
+            CfxRuntime.LibCefDirPath = _paths.CefLibPath();
 
-            var success = false;
+            var failed = false;
 
             try
             {
-                CefRuntime.ExecuteProcess();
+                CfxRuntime.ExecuteProcess();
             }
             catch (Exception ex)
             {
-                success = true;
+                failed = true;
 
                 Logger.Instance.Error(nameof(ExecuteProcess), ex);
             }
 
-            if (success)
+            if (failed)
             {
                 Thread.Sleep(500);
 
-                CefRuntime.ExecuteProcess();
+                CfxRuntime.ExecuteProcess();
             }
         }
 
         public void ShutDown()
         {
-            CefRuntime.Shutdown();
+            CfxRuntime.Shutdown();
         }
 
         private readonly ChromiumFxPaths _paths;
