@@ -5,7 +5,6 @@ using GalsaRio.Infrastructure.Processors;
 using GalsaRio.Notification.Interactions;
 using GalsaRio.Notification.Models;
 using GalsaRio.Settings;
-using Action = System.Action;
 using Logger = GalsaRio.Infrastructure.Logger;
 
 namespace GalsaRio.Notification.Host
@@ -56,7 +55,7 @@ namespace GalsaRio.Notification.Host
             // Forcing the handle now lets Invoke marshal onto this thread; Invoke throws on a
             // control whose handle was never created.
             uiHost.CreateControl();
-            systemNotification.SetInvoker(action => uiHost.Invoke((Delegate)action));
+            systemNotification.SetInvoker(action => uiHost.Invoke(action));
 
             // Runs a message loop with no form, so the loop ends only through Application.Exit.
             Application.Run();

@@ -9,7 +9,7 @@ using ToastNotifications.Share.ActionButtons;
 using ToastNotifications.Win7;
 using ToastNotifications.Win8;
 using System.Threading;
-using Task = System.Threading.Tasks.Task;
+using System.Threading.Tasks;
 
 namespace GalsaRio.Notification.Host.Providers
 {
@@ -308,9 +308,7 @@ namespace GalsaRio.Notification.Host.Providers
                     break;
             }
 
-            var extension = type;
-            var pureBase64 = data;
-            return new Tuple<string, string>(extension, pureBase64);
+            return new Tuple<string, string>(type, data);
         }
 
         private static void SaveAvatarImageToCacheFolder(string pathToSave, string base64DataUrl)
