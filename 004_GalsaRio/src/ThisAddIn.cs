@@ -32,7 +32,7 @@ namespace GalsaRio
     [PermissionSet(SecurityAction.Demand, Name = "FullTrust")]
     public sealed partial class ThisAddIn : OutlookAddInBase
     {
-        #region C🚐LIFECYCLE
+        #region Lifecycle
 
         private void ThisAddIn_Startup(object sender, System.EventArgs ev)
         {
@@ -68,7 +68,7 @@ namespace GalsaRio
             return _outlookProcess ?? (_outlookProcess = Process.GetCurrentProcess());
         }
 
-        private void ActiveOutlookExplorer()
+        private void ActivateOutlookExplorer()
         {
             if (_mainOutlookExplorer == null)
             {
@@ -82,7 +82,7 @@ namespace GalsaRio
             Logger.Instance.Error("ThreadException", e.Exception);
         }
 
-        #region C🚐INITIALIZATION
+        #region Initialization
 
         private bool TryInitializeAddIn()
         {
@@ -136,7 +136,7 @@ namespace GalsaRio
                 mainPaneControl.InitializeTaskPane(CustomTaskPanes, _contextManager.SettingHub.Branding.brandConfig.appName);
                 mainPaneControl.OnShowPane += (s, e) =>
                 {
-                    ActiveOutlookExplorer();
+                    ActivateOutlookExplorer();
                     _contextManager.MainPaneControl.MainCTIProxy?.TryExpandApp();
                 };
 
@@ -144,8 +144,8 @@ namespace GalsaRio
             });
 
             var initializeDelay = 5000;
-            var relativeDelay = _contextManager.SettingHub.PluginSettings.TryGetCustomSetting(x => x.initializeDelay, initializeDelay);
-            var delay = TimeSpan.FromMilliseconds(relativeDelay.Value);
+            var customDelay = _contextManager.SettingHub.PluginSettings.TryGetCustomSetting(x => x.initializeDelay, initializeDelay);
+            var delay = TimeSpan.FromMilliseconds(customDelay.Value);
 
             _initActions.Add("init step 3 [browser]", () =>
             {
@@ -336,7 +336,7 @@ namespace GalsaRio
         }
 
 
-        #region C🚐RIBBON
+        #region Ribbon
 
         private OutlookRibbonExtensibilityObject GetRibbonExtension()
         {

@@ -162,12 +162,12 @@ namespace GalsaRio.Forms
                 var menus = new List<ContextMenuItem>();
                 if(_settings.PluginSettings.TryGetCustomSetting<bool?>(it=>it.attachDebugger, false).Value || !_settings.PluginSettings.IsProdBuild())
                 {
-                    menus.Add(new ContextMenuItem(1002, i18nService.Localizations?.AttachDebugger));
+                    menus.Add(new ContextMenuItem(CommandIds.ContextCommand_AttacheDebugger, i18nService.Localizations?.AttachDebugger));
                     menus.Add(new ContextMenuItem(true));
                 }
-                menus.Add(new ContextMenuItem(1001, i18nService.Localizations?.Reload));
+                menus.Add(new ContextMenuItem(CommandIds.ContextCommand_Reload, i18nService.Localizations?.Reload));
                 menus.Add(new ContextMenuItem(true));
-                menus.Add(new ContextMenuItem(1000, i18nService.Localizations?.Inspect));
+                menus.Add(new ContextMenuItem(CommandIds.ContextCommand_Inspect, i18nService.Localizations?.Inspect));
                 e.Menus = menus;
             };
 

@@ -42,30 +42,26 @@ namespace GalsaRio.Forms
 
             contentBrowser.Events.BrowserLoadingError += (o, e) =>
             {
-                string finalUrl = e.FailedUrl;
-                HandleOAuthRedirectationResult(finalUrl);
+                HandleOAuthRedirectionResult(e.FailedUrl);
             };
 
             contentBrowser.Events.BrowserTitleChanged += (o, e) =>
             {
-
-                string final_title = e.Title;
                 BeginInvoke((System.Windows.Forms.MethodInvoker)(() =>
                 {
-                    this.Text = final_title;
+                    this.Text = e.Title;
                 }));
             };
             contentBrowser.Events.BrowserLoadingStarted += (o, e) =>
             {
-                string finalUrl = e.Url;
-                HandleOAuthRedirectationResult(finalUrl);                
+                HandleOAuthRedirectionResult(e.Url);                
             };
             Controls.Add(contentBrowser.Browser);
             return contentBrowser;
             
         }
 
-        private void HandleOAuthRedirectationResult(string url)
+        private void HandleOAuthRedirectionResult(string url)
         {
             if (url.StartsWith(_settings.Branding.brandConfig.redirectUri) || IsDevLocalHost(url))
             {
@@ -74,7 +70,7 @@ namespace GalsaRio.Forms
                     NameValueCollection query = url.GetQueryCollection();
 
 
-                    OnOAuthorizedCompleted(new OAuthorizationCompletedEventArgs()
+                    OnOAuthorizationCompleted(new OAuthorizationCompletedEventArgs()
                     {
                         RedirectUrl = url,
                         AuthCode = query["code"],
@@ -82,7 +78,7 @@ namespace GalsaRio.Forms
                 }
                 catch (Exception exception)
                 {
-                    Logger.Instance.Error("HandleOAuthRedirectationResult", exception);
+                    Logger.Instance.Error("HandleOAuthRedirectionResult", exception);
                 }
                 
 
@@ -96,7 +92,7 @@ namespace GalsaRio.Forms
         }
 
         public event EventHandler<OAuthorizationCompletedEventArgs> OAuthorizationCompleted;
-        protected virtual void OnOAuthorizedCompleted(OAuthorizationCompletedEventArgs args)
+        protected virtual void OnOAuthorizationCompleted(OAuthorizationCompletedEventArgs args)
         {
             OAuthorizationCompleted?.Invoke(this, args);
         }

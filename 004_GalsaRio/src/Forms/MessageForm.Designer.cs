@@ -44,7 +44,7 @@ namespace GalsaRio.Forms
             TopMost = true;
             Icon = _settings.Paths.GetAppIconFilePath().ReadIcon();
             Text = _settings.Branding.brandConfig.appName;
-            MessageBox.Font = new System.Drawing.Font(MessageBox.Font.FontFamily, 10.0f);
+            MessageLabel.Font = new System.Drawing.Font(MessageLabel.Font.FontFamily, 10.0f);
 
             ButtonsBar.ControlAdded += ButtonPanel_ControlAdded;
             ButtonsBar.ControlRemoved += ButtonPanel_ControlRemoved;
@@ -68,13 +68,13 @@ namespace GalsaRio.Forms
 
 
 
-        public System.Windows.Forms.Label MessageBox => lblMessage;
+        public System.Windows.Forms.Label MessageLabel => lblMessage;
         public System.Windows.Forms.Panel ButtonsBar => pnlButtons;
 
 
         public void Reset()
         {
-            MessageBox.Text = "";
+            MessageLabel.Text = "";
             ButtonsBar.Controls.Clear();
 
         }
@@ -82,7 +82,7 @@ namespace GalsaRio.Forms
         public void ShowMessage(string message)
         {
             Reset();
-            MessageBox.Text = message;
+            MessageLabel.Text = message;
             ShowDialog();
         }
         public new void ShowDialog()

@@ -12,7 +12,7 @@ namespace GalsaRio.Interactions
     {
         private readonly ContextManager _contextManager;
 
-        private INotification _notifiation;
+        private INotification _notification;
         private NotificationProcessor _processor;
 
         public NotificationManager(ContextManager contextManager)
@@ -26,8 +26,8 @@ namespace GalsaRio.Interactions
         public StartStatus Setup()
         {
             string appId = _contextManager.SettingHub.Branding.appId;
-            _notifiation = new NotificationPublisher(appId);
-            _notifiation.NotificationEvents += NotificationEventsHandler;
+            _notification = new NotificationPublisher(appId);
+            _notification.NotificationEvents += NotificationEventsHandler;
 
             string rootPath = _contextManager.SettingHub.Paths.AppRootPath();
             // Returns the start status of the notification processor; the publisher is set up even
@@ -38,17 +38,17 @@ namespace GalsaRio.Interactions
 
         public void Notify(NotificationPayload payload)
         {
-            _notifiation.Notify(payload);
+            _notification.Notify(payload);
         }
 
         public void Dismiss(string tag)
         {
-            _notifiation.Dismiss(tag);
+            _notification.Dismiss(tag);
         }
 
         public void DismissAll()
         {
-            _notifiation.DismissAll();
+            _notification.DismissAll();
         }
 
         /// <summary>
@@ -87,10 +87,10 @@ namespace GalsaRio.Interactions
         /// </summary>
         public void Dispose()
         {
-            if (_notifiation is IDisposable)
+            if (_notification is IDisposable disposable)
             {
-                (_notifiation as IDisposable).Dispose();
-                _notifiation = null;
+                disposable.Dispose();
+                _notification = null;
             }
 
             _processor?.Shutdown();

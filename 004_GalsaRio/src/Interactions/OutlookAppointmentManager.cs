@@ -129,14 +129,14 @@ namespace GalsaRio.Interactions
                     removeMeetingButton.Click += (s, ev) =>
                     {
                         removeMeetingButton.Enabled = false;
-                        state.MessageForm.MessageBox.Text = i18n.Localizations.RemoveMeetingWaiting;
+                        state.MessageForm.MessageLabel.Text = i18n.Localizations.RemoveMeetingWaiting;
                         _contextManager.MainPaneControl.MainCTIProxy.RemoveMeeting(state.Trigger, state.MeetingId, state.Appointment.Location, state.Appointment.Body);
                     };
 
                     // Reset clears earlier buttons from the shared form before this one is added,
                     // otherwise buttons would pile up across dialogs.
                     state.MessageForm.Reset();
-                    state.MessageForm.MessageBox.Text = i18n.Localizations.RemoveMeetingConfirmation;
+                    state.MessageForm.MessageLabel.Text = i18n.Localizations.RemoveMeetingConfirmation;
                     state.MessageForm.ButtonsBar.Controls.Add(removeMeetingButton);
                     state.MessageForm.ShowDialog();
                 }

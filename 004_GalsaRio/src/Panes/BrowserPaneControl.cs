@@ -17,7 +17,7 @@ namespace GalsaRio.Panes
     {
 
 
-        #region Initilization
+        #region Initialization
 
         public const int CollapseWidth = 60;
 
@@ -42,8 +42,8 @@ namespace GalsaRio.Panes
 
                 using (Graphics g = Graphics.FromHwnd(IntPtr.Zero))
                 {
-                    double DPIScale = g.DpiX / 96.0;
-                    DefaultAppWidth = (int)(DefaultAppWidth * DPIScale);
+                    double dpiScale = g.DpiX / 96.0;
+                    DefaultAppWidth = (int)(DefaultAppWidth * dpiScale);
                 }
             }
         }

@@ -114,7 +114,7 @@ namespace GalsaRio.Panes
             return Path.Combine(_contextManager.SettingHub.Paths.AppRootPath(), relativeUrl.Replace("/", "\\"));
         }
 
-        public override Microsoft.Office.Tools.CustomTaskPane InitializeTaskPane(CustomTaskPaneCollection taskPanes, string paneTitle = " ", object window = null)
+        public override Microsoft.Office.Tools.CustomTaskPane InitializeTaskPane(CustomTaskPaneCollection taskPanes, string paneTitle = EmptyTaskPaneTitle, object window = null)
         {
             var pane = base.InitializeTaskPane(taskPanes, paneTitle, window);
 

@@ -108,16 +108,16 @@ namespace GalsaRio.RibbonExtensions
             // Tabs with no groups are left out entirely, since an empty tab element adds nothing.
             if (tab != null && tab.Groups.Any())
             {
-                _xmlBuilder.AppendLine($"<tab idMso=\"{tab.idMso}\">");
+                _xmlBuilder.AppendLine($"<tab idMso=\"{tab.IdMso}\">");
 
                 for (int i = 0; i < tab.Groups.Count; i++)
                 {
                     var group = tab.Groups[i];
                     // The id is stored on the group because AppendButtons derives button ids from
                     // it, e.g. tab_group_0_for_X__button1.
-                    var groupId = group.Id ?? $"tab_group_{i}_for_{tab.idMso.ToString()}_";
+                    var groupId = group.Id ?? $"tab_group_{i}_for_{tab.IdMso}_";
                     group.Id = groupId;
-                    _xmlBuilder.AppendLine("<group id=\"" + (groupId) + "\" getLabel=\"" + group.GetLabelFunctionName + "\">");
+                    _xmlBuilder.AppendLine("<group id=\"" + groupId + "\" getLabel=\"" + group.GetLabelFunctionName + "\">");
 
                     if (group.Buttons != null)
                     {

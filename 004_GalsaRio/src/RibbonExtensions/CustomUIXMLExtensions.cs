@@ -22,11 +22,11 @@ namespace GalsaRio.RibbonExtensions
             return builder
                    .AddRibbons(new RibbonTab
                    {
-                       idMso = TabIdMso.TabNewMailMessage,
+                       IdMso = TabIdMso.TabNewMailMessage,
                        Groups = GetMainTabGroup(settings, location),
                    })
                    .AddContextMenus(AllContextMenus(location)
-                                   .ToArray()); ;
+                                   .ToArray());
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace GalsaRio.RibbonExtensions
         public static CustomUIXMLBuilder AppendForExplorers(this CustomUIXMLBuilder builder, SettingHub settings)
         {
             const LogoLocationEnum location = LogoLocationEnum.Explorers;
-            var tapIdMsos = new[] {
+            var tabIdMsos = new[] {
 
                               TabIdMso.TabCalendar,
                               TabIdMso.TabContacts,
@@ -45,9 +45,9 @@ namespace GalsaRio.RibbonExtensions
                           };
             // Each tab's logo button carries the same location tag. Their ids stay null, as
             // GetLogoButton leaves them.
-            builder.AddRibbons(tapIdMsos.Select(it => new RibbonTab
+            builder.AddRibbons(tabIdMsos.Select(it => new RibbonTab
                    {
-                       idMso = it,
+                       IdMso = it,
                        Groups = GetMainTabGroup(settings, location),
                    })
                    .ToArray())
@@ -65,7 +65,7 @@ namespace GalsaRio.RibbonExtensions
             return builder
                    .AddRibbons(new RibbonTab
                    {
-                       idMso = TabIdMso.TabReadMessage,
+                       IdMso = TabIdMso.TabReadMessage,
                        Groups = GetMainTabGroup(settings, location),
                    })
                    .AddContextMenus(AllContextMenus(
@@ -117,7 +117,7 @@ namespace GalsaRio.RibbonExtensions
             const LogoLocationEnum location = LogoLocationEnum.AppointmentExplorer;
             builder.AddRibbons(new RibbonTab
                    {
-                       idMso = TabIdMso.TabAppointment,
+                       IdMso = TabIdMso.TabAppointment,
                        Groups = tabGroups,
                    })
                    .AddContextMenus(AllContextMenus(location).ToArray());
@@ -207,7 +207,7 @@ namespace GalsaRio.RibbonExtensions
                 return templates
                        .Select(it => new RibbonButton
                                      {
-                                         Id = $"{location}_ctxMenuButton_{it.Tag}_{contextMenuIdMso.ToString()}",
+                                         Id = $"{location}_ctxMenuButton_{it.Tag}_{contextMenuIdMso}",
                                          Tag = it.Tag,
                                          GetLabelFunctionName = it.GetLabelFunctionName,
                                          GetImageFunctionName = it.GetImageFunctionName,

@@ -42,10 +42,10 @@ namespace GalsaRio.RibbonExtensions
             this._settings = settings;
             this._i18nHelper = i18nHelper;
             // A localization change invalidates the ribbon so the host asks for the labels again.
-            this._i18nHelper.OnLocalizationsUpdated += _i18nHelper_OnLocalizationsUpdated;
+            this._i18nHelper.OnLocalizationsUpdated += I18nHelper_OnLocalizationsUpdated;
         }
 
-        private void _i18nHelper_OnLocalizationsUpdated(object sender, EventArgs e)
+        private void I18nHelper_OnLocalizationsUpdated(object sender, EventArgs e)
         {
             Refresh();
         }
@@ -235,7 +235,7 @@ namespace GalsaRio.RibbonExtensions
 
         #endregion Click2Dial
 
-        #region retribbon
+        #region Ribbon
         public void Ribbon_Load(IRibbonUI ribbonUI)
         {
             // Stored so that Refresh can invalidate the ribbon later. This name must match the

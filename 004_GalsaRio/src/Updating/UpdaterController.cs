@@ -36,10 +36,10 @@ namespace GalsaRio.Updating
 
         public UpdateManager UpdateManager => _updateManager;
 
-        public UpdaterController(SettingHub settings, I18nAccessor<UpdaterFormLocalizations> i18nAccessor, NewUpdateCheckingOptions otps)
+        public UpdaterController(SettingHub settings, I18nAccessor<UpdaterFormLocalizations> i18nAccessor, NewUpdateCheckingOptions options)
         {
             _settings = settings;
-            _updateManager = new UpdateManager(otps);
+            _updateManager = new UpdateManager(options);
             _i18nAccessor = i18nAccessor;
         }
 
@@ -133,90 +133,90 @@ namespace GalsaRio.Updating
                 // tracked current step.
                 form.Close();
 
-                var dw = new DownloadingForm();
-                dw.Icon = _settings.Paths.GetAppIconFilePath().ReadIcon();
+                var downloadingForm = new DownloadingForm();
+                downloadingForm.Icon = _settings.Paths.GetAppIconFilePath().ReadIcon();
 
-                dw.DownloadCancelled += (_, e1) =>
+                downloadingForm.DownloadCancelled += (_, e1) =>
                 {
                     // A cancelled download leaves a partial file, which is deleted so a later run
                     // does not find it.
-                    CleanUpIncompletedDownloadFile(e1.FileSaved);
+                    CleanUpIncompleteDownloadFile(e1.FileSaved);
                 };
 
-                dw.MainActionButtonTag = TagForCancel;
-                dw.MainActionButtonText = _i18nAccessor.Localizations.Cancel;
+                downloadingForm.MainActionButtonTag = TagForCancel;
+                downloadingForm.MainActionButtonText = _i18nAccessor.Localizations.Cancel;
 
-                dw.Text = _i18nAccessor.Localizations.DownloadFormTitle;
+                downloadingForm.Text = _i18nAccessor.Localizations.DownloadFormTitle;
 
-                dw.SubTitleLabel.Text = _i18nAccessor.Localizations.DownloadFormSubTitle;
+                downloadingForm.SubTitleLabel.Text = _i18nAccessor.Localizations.DownloadFormSubTitle;
 
-                dw.DownloadProgressNotify += (@as, e1) =>
+                downloadingForm.DownloadProgressNotify += (s, e1) =>
                 {
-                    DownloadProgressNotify?.Invoke(@as, e1);
+                    DownloadProgressNotify?.Invoke(s, e1);
                 };
 
-                dw.DownloadCompleted += (_, e1) =>
+                downloadingForm.DownloadCompleted += (_, e1) =>
                 {
                     // On success the UI is updated through SafeInvoke because this completion may
                     // be raised off the UI thread.
                     if (e1.Error == null && !e1.Cancelled)
                     {
-                        dw.SafeInvoke(() =>
+                        downloadingForm.SafeInvoke(() =>
                         {
                             // The main button is re-tagged so the next click installs rather than
                             // cancels.
-                            dw.UseDefaultDownloadCompleteUI();
+                            downloadingForm.UseDefaultDownloadCompleteUI();
 
-                            dw.MainActionButtonTag = TagForInstall;
-                            dw.MainActionButtonText = _i18nAccessor.Localizations.Install;
+                            downloadingForm.MainActionButtonTag = TagForInstall;
+                            downloadingForm.MainActionButtonText = _i18nAccessor.Localizations.Install;
 
-                            dw.BottomCancelButton.Text = _i18nAccessor.Localizations.Cancel;
+                            downloadingForm.BottomCancelButton.Text = _i18nAccessor.Localizations.Cancel;
                             
-                            dw.SubTitleLabel.Text = _i18nAccessor.Localizations.DownloadFormSubTitleWhenDownloadCompleted;
+                            downloadingForm.SubTitleLabel.Text = _i18nAccessor.Localizations.DownloadFormSubTitleWhenDownloadCompleted;
                         });
                     }
                     else if (e1.Error != null && !e1.Cancelled)
                     {
                         // The inner exception message is shown when present, since it usually
                         // names the real network or file cause.
-                        if (MessageBox.Show(dw, _i18nAccessor.Format(it => it.DownloadErrorTips, new
+                        if (MessageBox.Show(downloadingForm, _i18nAccessor.Format(it => it.DownloadErrorTips, new
                         {
                             Error = e1.Error.InnerException != null ? e1.Error.InnerException.Message : e1.Error.Message
-                        }), dw.Text, MessageBoxButtons.OK, MessageBoxIcon.Error) == DialogResult.OK)
+                        }), downloadingForm.Text, MessageBoxButtons.OK, MessageBoxIcon.Error) == DialogResult.OK)
                         {
-                            dw.Close();
+                            downloadingForm.Close();
                         }
 
                         // A failed download's partial file is deleted whether or not the dialog
                         // closes the window.
-                        CleanUpIncompletedDownloadFile(e1.FileSaved);
+                        CleanUpIncompleteDownloadFile(e1.FileSaved);
                     }
                     else
                     {
-                        dw.Close();
+                        downloadingForm.Close();
                     }
                 };
 
-                dw.MainActionButtonClicked += (sender, _1) =>
+                downloadingForm.MainActionButtonClicked += (sender, _1) =>
                 {
                     var tag = (sender as Button)?.Tag as string;
                     // A missing tag is treated as cancel, the initial state of the button.
                     if (tag == null || tag == TagForCancel)
                     {
-                        dw.CancelDownload();
-                        dw?.Close();
+                        downloadingForm.CancelDownload();
+                        downloadingForm?.Close();
                     }
                     else if (tag == TagForInstall)
                     {
-                        dw.Close();
+                        downloadingForm.Close();
                         // The installer path is recomputed here and is expected to match the path
                         // the download saved to.
                         RestartOutlookAndInstallPackage(_updateManager.GetPackageFilePathSaveTo());
                     }
                 };
 
-                _currentStepForm = dw;
-                dw.Show();
+                _currentStepForm = downloadingForm;
+                downloadingForm.Show();
 
                 // start downloading
                 var downloadFromUrl = _updateManager.GetLatestPackageUrl();
@@ -225,7 +225,7 @@ namespace GalsaRio.Updating
 
                 // CompareSha256 has the downloaded file checked against the published hash and
                 // size.
-                dw.StartDownloadFile(new DownloadFileOptions
+                downloadingForm.StartDownloadFile(new DownloadFileOptions
                 {
                     Sha256 = updateInfo.Sha256,
                     FileSize = updateInfo.FileSize,
@@ -239,7 +239,7 @@ namespace GalsaRio.Updating
             form.Show();
         }
 
-        private void CleanUpIncompletedDownloadFile(string fileToSave)
+        private void CleanUpIncompleteDownloadFile(string fileToSave)
         {
             // Blank or already-missing paths are ignored, so cleanup may run twice safely.
             if (!string.IsNullOrWhiteSpace(fileToSave) && File.Exists(fileToSave))

@@ -36,11 +36,10 @@ namespace GalsaRio.Panes.SchedulerPane
         [ClientMethod]
         public async Task<AppointmentPayload> GetAppointment()
         {
-            var payload = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 return _contextManager.OutlookAppointmentManager.GetAppointment(_stateId);
             });
-            return payload;
         }
     }
 }

@@ -33,16 +33,16 @@ namespace GalsaRio.RibbonExtensions.Elements
         {
             return $@"<button
                         id=""{Id}""
-                        {appendAttributeIfNotNull("tag", Tag)}
-                        {appendAttributeIfNotNull("getImage", GetImageFunctionName)}
-                        {appendAttributeIfNotNull("label", Label)}
-                        {appendAttributeIfNotNull("getLabel", GetLabelFunctionName)}
-                        {appendAttributeIfNotNull("getEnabled", GetEnabledFunctionName)}
-                        {appendAttributeIfNotNull("getVisible", GetVisibleFunctionName)}
-                        {appendAttributeIfNotNull("onAction", OnClickEventName)}
-                        {appendAttributeIfNotNull("size", this.Size?.ToString().ToLower())}
-                        {appendAttributeIfNotNull("getScreentip", GetScreenTipFunctionName)}
-                        {appendAttributeIfNotNull("getSupertip", GetSuperTipFunctionName)}
+                        {AppendAttributeIfNotNull("tag", Tag)}
+                        {AppendAttributeIfNotNull("getImage", GetImageFunctionName)}
+                        {AppendAttributeIfNotNull("label", Label)}
+                        {AppendAttributeIfNotNull("getLabel", GetLabelFunctionName)}
+                        {AppendAttributeIfNotNull("getEnabled", GetEnabledFunctionName)}
+                        {AppendAttributeIfNotNull("getVisible", GetVisibleFunctionName)}
+                        {AppendAttributeIfNotNull("onAction", OnClickEventName)}
+                        {AppendAttributeIfNotNull("size", this.Size?.ToString().ToLower())}
+                        {AppendAttributeIfNotNull("getScreentip", GetScreenTipFunctionName)}
+                        {AppendAttributeIfNotNull("getSupertip", GetSuperTipFunctionName)}
                       />";
         }
 
@@ -50,7 +50,7 @@ namespace GalsaRio.RibbonExtensions.Elements
         /// Values are passed through LegalXmlString before being quoted. An empty string still
         /// writes the attribute, with an empty value.
         /// </summary>
-        private static string appendAttributeIfNotNull(string attributeName, string attributeValue)
+        private static string AppendAttributeIfNotNull(string attributeName, string attributeValue)
         {
             if (attributeValue != null)
             {

@@ -7,7 +7,7 @@ namespace GalsaRio.RibbonExtensions.Elements
     /// </summary>
     public class RibbonTab
     {
-        public TabIdMso idMso { get; set; }
+        public TabIdMso IdMso { get; set; }
         public List<RibbonTabGroup> Groups { get; set; }
     }
 }
