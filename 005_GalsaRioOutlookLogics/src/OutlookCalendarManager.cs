@@ -43,7 +43,7 @@ namespace GalsaRio.OutlookLogics
                     appointment.GetRecurrencePattern();
                 }
 
-                appointment.PropertyChange += name => handle_meeting_property_changed(meeting, name, appointment);
+                appointment.PropertyChange += name => HandleMeetingPropertyChanged(meeting, name, appointment);
                 appointment.Display(meeting.ShowAsModal);
                 return true;
             }
@@ -58,16 +58,16 @@ namespace GalsaRio.OutlookLogics
         /// Only a change to Location is acted on; other property names and a null appointment are
         /// ignored.
         /// </summary>
-        private void handle_meeting_property_changed(OutlookMeeting meeting, string propName, AppointmentItem appoinment)
+        private void HandleMeetingPropertyChanged(OutlookMeeting meeting, string propName, AppointmentItem appointment)
         {
-            if (appoinment == null)
+            if (appointment == null)
             {
                 return;
             }
 
             if ( propName == "Location")
             {
-                handleLocationValueChanged(meeting, appoinment);
+                HandleLocationValueChanged(meeting, appointment);
             }
         }
 
@@ -76,9 +76,9 @@ namespace GalsaRio.OutlookLogics
         /// contains it, so repeated changes do not duplicate it. A null current location throws on
         /// IndexOf.
         /// </summary>
-        private void handleLocationValueChanged(OutlookMeeting meeting, AppointmentItem appoientment)
+        private void HandleLocationValueChanged(OutlookMeeting meeting, AppointmentItem appointment)
         {
-            var location = appoientment.Location;
+            var location = appointment.Location;
             if (location == meeting.Location)
             {
                 return;
@@ -86,7 +86,7 @@ namespace GalsaRio.OutlookLogics
 
             if (location.IndexOf(meeting.Location) < 0)
             {
-                appoientment.Location = location + ";" + meeting.Location;
+                appointment.Location = location + ";" + meeting.Location;
             }
         }
     }

@@ -28,7 +28,7 @@ namespace GalsaRio.OutlookLogics
         /// it is also the per-account cache key.
         /// </summary>
         private const string PR_EMSMDB_SECTION_UID = "http://schemas.microsoft.com/mapi/proptag/0x3D150102";
-        private const string Latest_Sync_File = "latestsync.txt";
+        private const string LATEST_SYNC_FILE = "latestsync.txt";
         /// <summary>
         /// Static, so the flag and lock are shared by every manager instance and only one load runs
         /// at a time process-wide.
@@ -113,10 +113,6 @@ namespace GalsaRio.OutlookLogics
                     _isLoading = true;
                     LoadContactsCore(freshReload, pageSize, throttleSleep, cacheThrottleSleep, contactsPoster);
                 }
-                catch
-                {
-                    throw;
-                }
                 finally
                 {
                     _isLoading = false;
@@ -194,7 +190,7 @@ namespace GalsaRio.OutlookLogics
             var addressLists = _outlookApp.Session.AddressLists.OfType<AddressList>().ToList();
             // The current session user must belong to one of the accounts, otherwise the lookup
             // throws KeyNotFoundException.
-            var currentPoperAccountId = accountsMap[_outlookApp.Session.CurrentUser.EntryID].AccountUID;
+            var currentUserAccountId = accountsMap[_outlookApp.Session.CurrentUser.EntryID].AccountUID;
             foreach (Account account in accounts)
             {
                 var accountId = accountsMap[account.CurrentUser.EntryID].AccountUID;
@@ -350,7 +346,7 @@ namespace GalsaRio.OutlookLogics
 
                 // The default Contacts folder is read only for the account owning the
                 // session's current user, once after its address lists.
-                if (accountId == currentPoperAccountId)
+                if (accountId == currentUserAccountId)
                 {
                     var defaultContactFolder = _outlookApp.Session.GetDefaultFolder(OlDefaultFolders.olFolderContacts) as Folder;
                     if (defaultContactFolder != null)
@@ -381,7 +377,7 @@ namespace GalsaRio.OutlookLogics
 
         private void WriteLatestSyncUtcTime()
         {
-            var syncFilePath = Path.Combine(_cacheRoot, Latest_Sync_File);
+            var syncFilePath = Path.Combine(_cacheRoot, LATEST_SYNC_FILE);
             var dateTime = DateTime.UtcNow;
             // Sortable "s" format, e.g. 2020-01-02T03:04:05, written without a zone marker.
             var strDateTime = dateTime.ToString("s");
@@ -389,7 +385,7 @@ namespace GalsaRio.OutlookLogics
         }
         public DateTime? GetLatestSyncUtcTime()
         {
-            var syncFilePath = Path.Combine(_cacheRoot, Latest_Sync_File);
+            var syncFilePath = Path.Combine(_cacheRoot, LATEST_SYNC_FILE);
             if (File.Exists(syncFilePath))
             {
                 var strDateTime = File.ReadAllText(syncFilePath, Encoding.UTF8);

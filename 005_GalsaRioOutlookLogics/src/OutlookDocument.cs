@@ -31,8 +31,7 @@ namespace GalsaRio.OutlookLogics
             // StartIsActive is true when the selection was extended backward.
             if (documentSelection.StartIsActive && documentSelection.Hyperlinks != null && documentSelection.Hyperlinks.Count > 0)
             {
-                var s = documentSelection;
-                var first = s.Hyperlinks.OfType<Hyperlink>().FirstOrDefault();
+                var first = documentSelection.Hyperlinks.OfType<Hyperlink>().FirstOrDefault();
                 selection = first?.TextToDisplay;
             }
 
@@ -57,8 +56,8 @@ namespace GalsaRio.OutlookLogics
 
             if (editor == null)
             {
-                var inspect = outlookApp.ActiveInspector();
-                editor = inspect != null ? inspect.WordEditor : null;
+                var inspector = outlookApp.ActiveInspector();
+                editor = inspector != null ? inspector.WordEditor : null;
             }
 
             return editor;

@@ -40,8 +40,7 @@ namespace GalsaRio.OutlookLogics
                         continue;
                     }
 
-                    var today = DateTime.Today;
-                    var startDate = today;
+                    var startDate = DateTime.Today;
 
                     // Each character covers an hour starting at startDate. Passing true returns
                     // status digits instead of only free/busy flags.
