@@ -61,7 +61,7 @@ namespace GalsaRio.BrowserHost.ChromiumFx
                 // reload.
                 _controller.OnBrowserReloaded(e.Browser.MainFrame.Url, e.Browser.MainFrame.Name);
             }
-            else if (e.CommandId == CommandIds.ContextCommand_AttacheDebugger)
+            else if (e.CommandId == CommandIds.ContextCommand_AttachDebugger)
             {
                 // Debugger.Launch is only called when no debugger is already attached.
                 if (!Debugger.IsAttached)

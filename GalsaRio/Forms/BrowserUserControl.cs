@@ -162,7 +162,7 @@ namespace GalsaRio.Forms
                 var menus = new List<ContextMenuItem>();
                 if(_settings.PluginSettings.TryGetCustomSetting<bool?>(it=>it.attachDebugger, false).Value || !_settings.PluginSettings.IsProdBuild())
                 {
-                    menus.Add(new ContextMenuItem(CommandIds.ContextCommand_AttacheDebugger, i18nService.Localizations?.AttachDebugger));
+                    menus.Add(new ContextMenuItem(CommandIds.ContextCommand_AttachDebugger, i18nService.Localizations?.AttachDebugger));
                     menus.Add(new ContextMenuItem(true));
                 }
                 menus.Add(new ContextMenuItem(CommandIds.ContextCommand_Reload, i18nService.Localizations?.Reload));

@@ -9,6 +9,6 @@ namespace GalsaRio.BrowserHost.ContextMenus
 
 		public const int ContextCommand_Reload = 1001;
 
-		public const int ContextCommand_AttacheDebugger = 1002;
+		public const int ContextCommand_AttachDebugger = 1002;
 	}
 }

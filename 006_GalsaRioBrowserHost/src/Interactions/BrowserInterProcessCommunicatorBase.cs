@@ -57,7 +57,7 @@ namespace GalsaRio.BrowserHost.Interactions
 		/// </summary>
 		public static string ToJson(object args)
 		{
-			var json = JsonConvert.SerializeObject(args,
+			return JsonConvert.SerializeObject(args,
 				Formatting.None,
 				new JsonSerializerSettings
 				{
@@ -68,7 +68,6 @@ namespace GalsaRio.BrowserHost.Interactions
 					},
 					ContractResolver = new CamelCasePropertyNamesContractResolver()
 				});
-			return json;
 		}
 	}
 }

@@ -1,7 +1,7 @@
 namespace GalsaRio.BrowserHost.Interactions
 {
 	/// <summary>
-	/// 負責宣告要註冊與 InterProcess 溝通的 actions.
+	/// Declares the actions to register for inter-process communication.
 	/// </summary>
 	public interface IBrowserInteractionRegister
 	{

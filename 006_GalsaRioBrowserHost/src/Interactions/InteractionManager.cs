@@ -3,7 +3,7 @@ using System;
 namespace GalsaRio.BrowserHost.Interactions
 {
 	/// <summary>
-	/// 處理 InterProcess 對應到的其他程序中的 actions.
+	/// Handles the actions that inter-process calls map to in the other process.
 	/// </summary>
 	public class InteractionManager
 	{
@@ -13,7 +13,7 @@ namespace GalsaRio.BrowserHost.Interactions
 		/// </summary>
 		public IBrowserInteractionRegister Register { get; set; }
 
-		public IBrowserInterProcessCommunicator Exector { get; set; }
+		public IBrowserInterProcessCommunicator Executor { get; set; }
 
 		public Action<string, string> PostCallback { get; set; }
 	}
