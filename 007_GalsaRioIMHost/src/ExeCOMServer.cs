@@ -20,7 +20,7 @@ namespace GalsaRio.IM.Host
         /// <summary>
         /// Raised once the server is ready to take calls.
         /// </summary>
-        public event EventHandler ComRegisteryReady;
+        public event EventHandler ComRegistryReady;
 
         /// <summary>
         /// Starts the server holding its keep-alive lock, and blocks until Stop or Unlock.
@@ -28,7 +28,7 @@ namespace GalsaRio.IM.Host
         public void Run()
         {
             _stopped.Reset();
-            ComRegisteryReady?.Invoke(this, EventArgs.Empty);
+            ComRegistryReady?.Invoke(this, EventArgs.Empty);
             _stopped.WaitOne();
         }
 

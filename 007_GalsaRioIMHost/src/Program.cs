@@ -133,7 +133,7 @@ namespace GalsaRio.IM.Host
             try
             {
                 // Only update status after progID registered
-                ExeCOMServer.Instance.ComRegisteryReady += (s, e) =>
+                ExeCOMServer.Instance.ComRegistryReady += (s, e) =>
                 {
                     IMProviderStatus.RCIMUpRunning(pid);
                     Logger.Instance.Info("Running", "...");
