@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
+using actions;
 using GalsaRio.Infrastructure;
 using GalsaRio.Infrastructure.Processors;
 
@@ -86,8 +87,7 @@ namespace GalsaRio.IM.Host
         private static string DefaultLogsPath()
         {
             var localAppData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            var dirName = "com.telrario.officeim";
-            return Path.Combine(localAppData, dirName, "logs");
+            return Path.Combine(localAppData, Constants.RCOfficeIMAppId, "logs");
         }
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace GalsaRio.IM.Host
                 // unwatched.
                 pid = parentProcessId ??
                       ProcessMonitor.GetCurrentParentProcess()?.Id ??
-                      ProcessMonitor.GetProcessByName("OUTLOOK.exe")?.Id;
+                      ProcessMonitor.GetProcessByName(Constants.OutlookExecutableName)?.Id;
             }
             catch (Exception ex)
             {

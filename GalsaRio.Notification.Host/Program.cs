@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using actions;
 using GalsaRio.Infrastructure;
 using GalsaRio.Infrastructure.Processors;
 using GalsaRio.Notification.Interactions;
@@ -69,7 +70,7 @@ namespace GalsaRio.Notification.Host
             {
                 // An explicit id wins, then the actual parent process, then any running
                 // OUTLOOK.exe; a failure in either lookup is logged and leaves null.
-                processId = parentProcessId ?? ProcessMonitor.GetCurrentParentProcess()?.Id ?? ProcessMonitor.GetProcessByName("OUTLOOK.exe")?.Id;
+                processId = parentProcessId ?? ProcessMonitor.GetCurrentParentProcess()?.Id ?? ProcessMonitor.GetProcessByName(Constants.OutlookExecutableName)?.Id;
             }
             catch (Exception e)
             {

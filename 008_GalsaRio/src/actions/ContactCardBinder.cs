@@ -11,12 +11,12 @@ namespace actions
 
         public ContactCardFeatureStatus ClickToDial
         {
-            get { return statusChecker(ClickToDialBindTo); }
+            get { return GetFeatureStatus(ClickToDialBindTo); }
         }
 
         public ContactCardFeatureStatus ClickToSMS
         {
-            get { return statusChecker(ClickToSMSBindTo); }
+            get { return GetFeatureStatus(ClickToSMSBindTo); }
         }
 
         /// <summary>
@@ -24,7 +24,7 @@ namespace actions
         /// another brand holds the feature; On only when bound to this brand, compared
         /// case-insensitively.
         /// </summary>
-        private ContactCardFeatureStatus statusChecker(string bindingResult)
+        private ContactCardFeatureStatus GetFeatureStatus(string bindingResult)
         {
             if (!IsDefaultIMApp || string.IsNullOrWhiteSpace(bindingResult))
             {
@@ -152,7 +152,7 @@ namespace actions
             {
                 // An empty or missing value splits into one empty entry, so the stored list can
                 // start with a leading comma, e.g. ",rc".
-                var brands = key.GetValue("Brands", string.Empty).ToString().Split(',').ToList();
+                var brands = key.GetValue(Constants.Brands, string.Empty).ToString().Split(',').ToList();
                 if (!brands.Any(it => it == brandCode))
                 {
                     brands.Add(brandCode);
@@ -167,7 +167,7 @@ namespace actions
             using (var key = Registry.CurrentUser.CreateSubKey(Constants.RCIMKey))
             {
                 // Only exact, case-sensitive matches are removed, and only the first occurrence.
-                var brands = key.GetValue("Brands", string.Empty).ToString().Split(',').ToList();
+                var brands = key.GetValue(Constants.Brands, string.Empty).ToString().Split(',').ToList();
                 if (brands.Any(it => it == brandCode))
                 {
                     brands.Remove(brandCode);
@@ -190,12 +190,12 @@ namespace actions
 
             // Features are switched off only when they are currently On for this brand, leaving
             // bindings held by other brands untouched.
-            var fBinding = GetContactCardFeaturesBinding(brandCode);
-            if (fBinding.ClickToSMS == ContactCardFeatureStatus.On)
+            var binding = GetContactCardFeaturesBinding(brandCode);
+            if (binding.ClickToSMS == ContactCardFeatureStatus.On)
             {
                 ToggleContactCardFeature(ContactCardFeatureType.ClickToSMS, ContactCardFeatureStatus.Off, brandCode);
             }
-            if (fBinding.ClickToDial == ContactCardFeatureStatus.On)
+            if (binding.ClickToDial == ContactCardFeatureStatus.On)
             {
                 ToggleContactCardFeature(ContactCardFeatureType.ClickToDial, ContactCardFeatureStatus.Off, brandCode);
             }

@@ -1,3 +1,4 @@
+using actions;
 using GalsaRio.Infrastructure;
 using System;
 using System.IO;
@@ -52,7 +53,7 @@ namespace GalsaRio.Settings.Models
 
         public string GetUpdatePackagesFolder()
         {
-            return GetFolderUnderAppDataRoot("updates");
+            return GetFolderUnderAppDataRoot(Constants.UpdatesFolderName);
         }
 
         public string GetContactCacheFolder()

@@ -85,18 +85,18 @@ namespace GalsaRio.Settings.Models
             _customSetting = LoadCustomSettings(filePath);
         }
 
-        public T TryGetCustomSetting<T>(Func<CustomSetting, T> getter, T defValue = default)
+        public T TryGetCustomSetting<T>(Func<CustomSetting, T> getter, T defaultValue = default)
         {
             if (_customSetting == null)
             {
-                return defValue;
+                return defaultValue;
             }
             var value = getter(_customSetting);
             // A value equal to default(T), such as false or 0 for non-nullable T, is treated as
-            // unset and replaced by defValue.
+            // unset and replaced by defaultValue.
             if (Equals(value, default(T)))
             {
-                value = defValue;
+                value = defaultValue;
             }
             return value;
         }
@@ -170,8 +170,7 @@ namespace GalsaRio.Settings.Models
                 brandId = _brandingModel.brandConfig.code,
                 brandAppId = _brandingModel.appId
             };
-            url = url.AppendQueryData(queryData);
-            return url;
+            return url.AppendQueryData(queryData);
         }
 
         public string GetMainUrl()
