@@ -1,4 +1,4 @@
-using GalsaRio.BrowserHost;
+using actions;
 using GalsaRio.BrowserHost.ChromiumFx;
 using GalsaRio.Infrastructure;
 using GalsaRio.Infrastructure.Processors;
@@ -19,9 +19,9 @@ namespace GalsaRio.BrowserSubProcess
         [STAThread]
         static void Main(params string[] args)
         {
-            var setting = new SettingHub();
+            var settings = new SettingHub();
 
-            Logger.Init(new Logger.Options { LogsTag = "[browser]", LogsPath = setting.Paths.GetLogsFolder() });
+            Logger.Init(new Logger.Options { LogsTag = "[browser]", LogsPath = settings.Paths.GetLogsFolder() });
             Application.EnableVisualStyles();
 
             // Disposes the monitor on exit; _monitor stays null when no process id was found,
@@ -37,7 +37,7 @@ namespace GalsaRio.BrowserSubProcess
             
             try
             {
-                ((IBrowserHost)new ChromiumFxBrowserHost(new ChromiumFxPaths(setting.Paths.AppRootPath(), setting.Paths.AppDataRootPath(), Environment.Is64BitProcess))).ExecuteProcess();
+                new ChromiumFxBrowserHost(new ChromiumFxPaths(settings.Paths.AppRootPath(), settings.Paths.AppDataRootPath(), Environment.Is64BitProcess)).ExecuteProcess();
             }
             catch (Exception ex)
             {
@@ -54,7 +54,7 @@ namespace GalsaRio.BrowserSubProcess
                 // running OUTLOOK.exe process; if all give null the helper runs unmonitored.
                 pid = parentProcessId
                     ?? ProcessMonitor.GetCurrentParentProcess()?.Id
-                    ?? ProcessMonitor.GetProcessByName("OUTLOOK.exe")?.Id;
+                    ?? ProcessMonitor.GetProcessByName(Constants.OutlookExecutableName)?.Id;
             }
             catch(Exception ex)
             {
