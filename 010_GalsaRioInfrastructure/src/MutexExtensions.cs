@@ -7,7 +7,7 @@ namespace GalsaRio.Infrastructure
     public static class MutexExtensions
     {
         /// <summary>
-        /// Create regestered mutex
+        /// Creates a mutex every user can open
         /// </summary>
         public static Mutex CreateGlobal(string mutexId, out bool createdNew)
         {

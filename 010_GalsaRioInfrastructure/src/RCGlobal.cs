@@ -8,18 +8,18 @@ namespace GalsaRio.Infrastructure
     /// </summary>
     public class RCGlobal
     {
-        private static Hashtable DynamicConstants = new Hashtable();
+        private static Hashtable _dynamicConstants = new Hashtable();
 
         public static void Set(object key, object value)
         {
-            DynamicConstants[key] = value;
+            _dynamicConstants[key] = value;
         }
 
         public static bool Remove(object key)
         {
-            if (DynamicConstants.ContainsKey(key))
+            if (_dynamicConstants.ContainsKey(key))
             {
-                DynamicConstants.Remove(key);
+                _dynamicConstants.Remove(key);
                 return true;
             }
 
@@ -28,9 +28,9 @@ namespace GalsaRio.Infrastructure
 
         public static TValue Get<TValue>(object key)
         {
-            if (DynamicConstants.ContainsKey(key))
+            if (_dynamicConstants.ContainsKey(key))
             {
-                return (TValue)DynamicConstants[key];
+                return (TValue)_dynamicConstants[key];
             }
             
             return default(TValue);

@@ -23,7 +23,7 @@ namespace GalsaRio.Infrastructure.IPC
             _messageBus = new TinyMessageBus(channelName);
         }
 
-        void _messageBus_MessageReceived(object sender, TinyMessageReceivedEventArgs e)
+        void MessageBus_MessageReceived(object sender, TinyMessageReceivedEventArgs e)
         {
             _onMessageReceivedCallback?.Invoke(Encoding.UTF8.GetString(e.Message));
         }
@@ -34,14 +34,14 @@ namespace GalsaRio.Infrastructure.IPC
         /// </summary>
         public void Subscribe(Action<string> callback)
         {
-            _messageBus.MessageReceived -= _messageBus_MessageReceived;
+            _messageBus.MessageReceived -= MessageBus_MessageReceived;
             _onMessageReceivedCallback = callback;
-            _messageBus.MessageReceived += _messageBus_MessageReceived;
+            _messageBus.MessageReceived += MessageBus_MessageReceived;
         }
 
         public void Dispose()
         {
-            _messageBus.MessageReceived -= _messageBus_MessageReceived;
+            _messageBus.MessageReceived -= MessageBus_MessageReceived;
             _messageBus.Dispose();
         }
     }

@@ -8,19 +8,19 @@ namespace GalsaRio.Infrastructure.Loggers
     {
         public const string DefaultFileExtension = ".log";
 
-        private readonly string _filePath;
+        private readonly string _folderPath;
         private readonly Options _options;
         private readonly Mutex _writeMutex;
         private LogItem _prevLog;
 
-        public FileLogger(string filePath, FileLogger.Options options = null)
+        public FileLogger(string folderPath, FileLogger.Options options = null)
         {
-            if (string.IsNullOrWhiteSpace(filePath))
+            if (string.IsNullOrWhiteSpace(folderPath))
             {
-                throw new ArgumentNullException(nameof(filePath));
+                throw new ArgumentNullException(nameof(folderPath));
             }
 
-            _filePath = filePath;
+            _folderPath = folderPath;
             _options = options ?? new Options
             {
                 FileName = DefaultFileExtension,
@@ -29,7 +29,7 @@ namespace GalsaRio.Infrastructure.Loggers
 
             if (_options.MutexLock == true)
             {
-                var mutexId = LoggerHelper.FormalizeMutexId(_filePath);
+                var mutexId = LoggerHelper.FormalizeMutexId(_folderPath);
                 _writeMutex = MutexExtensions.TryCreateGlobal(mutexId);
             }
         }
@@ -70,11 +70,11 @@ namespace GalsaRio.Infrastructure.Loggers
         public override void Clear()
         {
             // The folder is made with the first log, so before it there is nothing to clear.
-            if (_options.KeepDays != null && Directory.Exists(_filePath))
+            if (_options.KeepDays != null && Directory.Exists(_folderPath))
             {
                 var today = DateTime.Today;
                 // Each file name comes with the folder in front of it.
-                foreach (var fileName in Directory.GetFiles(_filePath, "*" + GetFileExtension(), SearchOption.TopDirectoryOnly))
+                foreach (var fileName in Directory.GetFiles(_folderPath, "*" + GetFileExtension(), SearchOption.TopDirectoryOnly))
                 {
                     try
                     {
@@ -109,11 +109,11 @@ namespace GalsaRio.Infrastructure.Loggers
                 message += Environment.NewLine;
             }
 
-            DirectoryExtensions.EnsureDirectory(_filePath);
+            DirectoryExtensions.EnsureDirectory(_folderPath);
             var fileName = GetFileName(log.Timestamp);
             var fileExtension = GetFileExtension();
 
-            var fullFileName = Path.Combine(_filePath, fileName + fileExtension);
+            var fullFileName = Path.Combine(_folderPath, fileName + fileExtension);
             using (var stream = new FileStream(fullFileName, FileMode.Append))
             using (var writer = new StreamWriter(stream))
             {

@@ -35,14 +35,12 @@ namespace GalsaRio.Infrastructure.Loggers
             var match = Regex.Match(fileName, @"[0-9]{8}" + ext + "$");
             if (match.Success)
             {
-                var d = new DateTime
+                return new DateTime
                 (
                     year: match.Value.Substring(0, 4).ToInteger(1970),
                     month: match.Value.Substring(4, 2).ToInteger(1),
                     day: match.Value.Substring(6, 2).ToInteger(1)
                 );
-
-                return d;
             }
 
             return null;
@@ -72,9 +70,7 @@ namespace GalsaRio.Infrastructure.Loggers
 
             var timestamp = FormatTimestamp(log.Timestamp, fullTimestamp);
             var tag = string.IsNullOrEmpty(log.Tag) ? string.Empty : " " + log.Tag;
-            var message = $"[{timestamp}] [{log.Type.ToString().ToLower()}]{tag} {log.Title} {log.Message}";
-
-            return message;
+            return $"[{timestamp}] [{log.Type.ToString().ToLower()}]{tag} {log.Title} {log.Message}";
         }
 
         public static bool IsLogDuplicated(LogItem curr, LogItem prev, int inSeconds = 10)

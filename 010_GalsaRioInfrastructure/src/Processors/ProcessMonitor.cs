@@ -58,7 +58,7 @@ namespace GalsaRio.Infrastructure.Processors
 
         void StartLoop()
         {
-            #pragma warning disable 4014 // Dont't wait for mutex or loop
+            #pragma warning disable 4014 // Don't wait for mutex or loop
             Task.Run(() =>
             {
                 while (true)
@@ -90,7 +90,7 @@ namespace GalsaRio.Infrastructure.Processors
 
         void StartMutex()
         {
-            #pragma warning disable 4014 // Dont't wait for mutex or loop
+            #pragma warning disable 4014 // Don't wait for mutex or loop
             Task.Run(() =>
             {
                 // The target must already hold the mutex from CreateParentMutex; if there is no
@@ -120,8 +120,8 @@ namespace GalsaRio.Infrastructure.Processors
                         return;
                     }
 
-                    // Double nail
-                    Process nailProcess = null;
+                    // Double check
+                    Process aliveProcess = null;
                     // The mutex may be released before the process has fully exited, so this
                     // checks liveness for up to about 2 s, every 250 ms. That gives 8 checks.
                     int restMs = 2000; // Total rest time
@@ -134,8 +134,8 @@ namespace GalsaRio.Infrastructure.Processors
                             break;
                         }
 
-                        nailProcess = ProcessExtensions.GetAliveProcessById(ProcessId);
-                        if (nailProcess == null)
+                        aliveProcess = ProcessExtensions.GetAliveProcessById(ProcessId);
+                        if (aliveProcess == null)
                         {
                             break;
                         }
@@ -145,7 +145,7 @@ namespace GalsaRio.Infrastructure.Processors
 
                     // If the process is still alive after the checks, the mutex was released
                     // deliberately and no event is raised.
-                    if (nailProcess == null)
+                    if (aliveProcess == null)
                     {
                         try
                         {

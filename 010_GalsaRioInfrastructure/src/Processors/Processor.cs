@@ -28,17 +28,17 @@ namespace GalsaRio.Infrastructure.Processors
 
         public virtual StartStatus Start(IEnumerable<string> args = null)
         {
-            var existedProcesses = ProcessExtensions.GetProcesses(ExecutablePath, true);
-            if (existedProcesses != null && existedProcesses.Count() > 0)
+            var existingProcesses = ProcessExtensions.GetProcesses(ExecutablePath, true);
+            if (existingProcesses != null && existingProcesses.Count() > 0)
             {
                 return StartStatus.DetectedRunning;
             }
 
-            var appId = Process.GetCurrentProcess().Id;
-            var jointArgs = new List<string>(args ?? Enumerable.Empty<string>());
-            jointArgs.Insert(0, $"--parentProcessId={appId}");
+            var currentProcessId = Process.GetCurrentProcess().Id;
+            var arguments = new List<string>(args ?? Enumerable.Empty<string>());
+            arguments.Insert(0, $"--parentProcessId={currentProcessId}");
 
-            using (var process = ProcessorStarter.Create(ExecutablePath, jointArgs, WithUI))
+            using (var process = ProcessorStarter.Create(ExecutablePath, arguments, WithUI))
             {
                 var started = process.Start();
                 if (!started)

@@ -16,12 +16,10 @@ namespace GalsaRio.Infrastructure.Processors
                 WindowStyle = withUI ? ProcessWindowStyle.Normal : ProcessWindowStyle.Hidden
             };
 
-            var process = new Process()
+            return new Process()
             {
                 StartInfo = processInfo,
             };
-
-            return process;
         }
     }
 }
